@@ -73,7 +73,7 @@ namespace MapCheck.Core.Framework.Api.ApiClasses
 
             // Posts to the same endpoint as the obstacle report; the server tells them apart by
             // the body shape.
-            var responceData = ApiClient.GetBaseReuest($"https://waste-tracker.example/api_checkups/checkups.json", Method.POST, data: data);
+            var responceData = ApiClient.GetBaseReuest($"https://waste-tracker.example/api_checkups/checkups.json", Method.POST, dataModel: data);
 
             if (responceData == null || string.IsNullOrEmpty(responceData.Content))
             {
@@ -115,7 +115,7 @@ namespace MapCheck.Core.Framework.Api.ApiClasses
 
             // Same endpoint as ordinary cleanups; the event_type inside the checkup object marks
             // this as an obstacle report.
-            var responceData = ApiClient.GetBaseReuest($"https://waste-tracker.example/api_checkups/checkups.json", Method.POST, data: data);
+            var responceData = ApiClient.GetBaseReuest($"https://waste-tracker.example/api_checkups/checkups.json", Method.POST, dataModel: data);
 
             if (responceData == null || string.IsNullOrEmpty(responceData.Content))
             {
