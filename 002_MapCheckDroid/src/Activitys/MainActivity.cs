@@ -207,7 +207,7 @@ namespace MapCheck.Droid.Activitys
 
                         // Not awaited. SettingFirstStart in memory stays null during this run, so
                         // the block below does not fire now.
-                        SplashScreen.Database.Setting.InsertOrReplaceAsync("SettingFirstStart", DateTime.Now.ToString());
+                        SplashScreen.Database.Setting.InsertOrReplaceAsync("SettingFirstStart", DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"));
                     }
                 }
                 if (SplashScreen.SettingDateSend == null && SplashScreen.SettingFirstStart != null)

@@ -146,6 +146,7 @@ namespace MapCheck.Droid.Activitys
                                 // server response supplies only the profile fields.
                                 await Database.User.UpdateAsync(new User
                                 {
+                                    Id = User.Id,
                                     UserId = info.User.Id,
                                     Login = User.Login,
                                     Password = User.Password,

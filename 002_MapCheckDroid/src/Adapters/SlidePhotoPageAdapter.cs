@@ -67,7 +67,7 @@ namespace MapCheck.Droid.Adapters
                 {
                     // Any item without "http" in it is treated as a local file path and decoded
                     // through the file provider authority.
-                    var bitmap = BitmapHelper.GetBitmapByFilePath(context, item, "com.example.inspection.fileprovider");
+                    var bitmap = BitmapHelper.GetBitmapByFilePath(context, item, ConstString.FileProvider);
                     imageView.SetImageBitmap(bitmap);
                 }
 

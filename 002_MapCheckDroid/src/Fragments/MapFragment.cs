@@ -252,7 +252,7 @@ namespace MapCheck.Droid.Fragments
                     {
                         try
                         {
-                            var issues = await SplashScreen.ApiClient.Issue.GetListIssueByGeoPositionAsync(lat, lon, deltaLat, deltaLon, MainActivity.FilterAssignTo);
+                            var issues = await SplashScreen.ApiClient.Issue.GetListIssueByGeoPositionAsync(lat, lon, deltaLat, deltaLon, string.IsNullOrEmpty(MainActivity.FilterAssignTo) ? string.Empty : "&assigned_to_id=" + MainActivity.FilterAssignTo);
                             if (issues.StatusCod == System.Net.HttpStatusCode.OK)
                             {
                                 // The first role the server returns decides which screen a marker

@@ -121,6 +121,9 @@ namespace MapCheck.Droid.Services
             {
                 AlarmManagerHelper.SetAlarmNotification<DataReceiver>(this, (int)RequestAlarmType.StartConnect, SystemClock.ElapsedRealtime(), "UpdateDataServices");
             }
+
+            // Tells subscribers that the local data changed.
+            SyncChanged.Invoke(this, EventArgs.Empty);
         }
 
         #region Update Checkups
@@ -158,6 +161,7 @@ namespace MapCheck.Droid.Services
                             if (rps == System.Net.HttpStatusCode.OK)
                             {
                                 Database.UpdatedIssues.RemoveById(item.Id);
+                                item.SendType = (int)SendType.Sended;
                             }
                             else
                                 item.SendType = (int)SendType.Error;
@@ -171,10 +175,12 @@ namespace MapCheck.Droid.Services
                     }
                     finally
                     {
-                        // Runs even after a successful send that removed the item, so
-                        // InsertOrReplace writes that item back into the queue with its tokens.
-                        item.Json = JsonConvert.SerializeObject(model);
-                        Database.UpdatedIssues.InsertOrReplace(item);
+                        // A failed send is queued again with its tokens.
+                        if (item.SendType != (int)SendType.Sended)
+                        {
+                            item.Json = JsonConvert.SerializeObject(model);
+                            Database.UpdatedIssues.InsertOrReplace(item);
+                        }
                     }
 
                     // Progress uses the index in the full list, so the count can differ from the

@@ -115,6 +115,7 @@ namespace MapCheck.Droid.Services
                             if ((int)result == 200)
                             {
                                 Database.UpdatedIssues.RemoveById(issue.Id);
+                                issue.SendType = 1;
                             }
                             else
                             {
@@ -132,6 +133,7 @@ namespace MapCheck.Droid.Services
                         if ((int)result == 200)
                         {
                             Database.UpdatedIssues.RemoveById(issue.Id);
+                            issue.SendType = 1;
                         }
                         else
                         {
@@ -146,10 +148,13 @@ namespace MapCheck.Droid.Services
                 }
                 finally
                 {
-                    // Keeps the tokens even when sending fails, because uploaded photo files have
-                    // already been deleted.
-                    issue.Json = JsonConvert.SerializeObject(issueModel);
-                    Database.UpdatedIssues.InsertOrReplace(issue);
+                    // A failed send is queued again and keeps its tokens, because uploaded photo
+                    // files have already been deleted.
+                    if (issue.SendType != 1)
+                    {
+                        issue.Json = JsonConvert.SerializeObject(issueModel);
+                        Database.UpdatedIssues.InsertOrReplace(issue);
+                    }
                 }
 
                 title = issue.SendType == 1 ? "Обновлено" : "Возникла ошибка отправится при наличии стабильного интернет соединения";
