@@ -2,6 +2,7 @@ using MapCheck.Core.Framework.Api.ApiClasses;
 using RestSharp;
 using RestSharp.Authenticators;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 
 namespace MapCheck.Core.Framework.Api
 {
@@ -62,6 +63,10 @@ namespace MapCheck.Core.Framework.Api
         {
             try
             {
+                // MAPCHECK_SERVER, when set, takes the place of the url's scheme and host; the path stays.
+                var server = System.Environment.GetEnvironmentVariable("MAPCHECK_SERVER");
+                if (!string.IsNullOrEmpty(server))
+                    url = Regex.Replace(url, "^[a-z]+://[^/]+", server.TrimEnd('/'));
                 var request = new RestRequest(url, method);
                 // Asks any cache on the way not to answer from stored copies.
                 request.AddHeader("Cache-Control", "no-cache");

@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using RestSharp;
 
 using System.Net;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
 namespace MapCheck.Core.Framework.Helpers
@@ -42,6 +43,10 @@ namespace MapCheck.Core.Framework.Helpers
                                       + "&lon=" + longitude.ToString().Replace(",", ".")
 
                     , Method.GET);
+                // MAPCHECK_SERVER, when set, takes the place of the url's scheme and host; the path stays.
+                var server = System.Environment.GetEnvironmentVariable("MAPCHECK_SERVER");
+                if (!string.IsNullOrEmpty(server))
+                    request.Resource = Regex.Replace(request.Resource, "^[a-z]+://[^/]+", server.TrimEnd('/'));
 
                 // The service expects the key in the form "Token <key>".
                 request.AddHeader("Authorization", "Token " + ApiKey);
