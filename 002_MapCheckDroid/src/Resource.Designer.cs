@@ -1,5 +1,7 @@
 #pragma warning disable 1591
 
+[assembly: global::Android.Runtime.ResourceDesignerAttribute("MapCheck.Droid.Resource", IsApplication=true)]
+
 namespace MapCheck.Droid
 {
 	/// <summary>
@@ -8,8 +10,730 @@ namespace MapCheck.Droid
 	public partial class Resource
 	{
 		
+		public partial class Animation
+		{
+			
+			// aapt resource value: 0x7F010000
+			public const int fade_in = 2130771968;
+			
+			// aapt resource value: 0x7F010001
+			public const int fade_out = 2130771969;
+			
+			static Animation()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Animation()
+			{
+			}
+		}
+		
+		public partial class Color
+		{
+			
+			// aapt resource value: 0x7F050000
+			public const int colorPrimary = 2131034112;
+			
+			// aapt resource value: 0x7F050001
+			public const int colorWhite = 2131034113;
+			
+			// aapt resource value: 0x7F050002
+			public const int primary_dark = 2131034114;
+			
+			static Color()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Color()
+			{
+			}
+		}
+		
+		public partial class Drawable
+		{
+			
+			// aapt resource value: 0x7F070000
+			public const int action_back_pink = 2131165184;
+			
+			// aapt resource value: 0x7F070001
+			public const int action_menu = 2131165185;
+			
+			// aapt resource value: 0x7F070002
+			public const int ic_add_location_black_24dp = 2131165186;
+			
+			// aapt resource value: 0x7F070003
+			public const int ic_arrow_back_24dp = 2131165187;
+			
+			// aapt resource value: 0x7F070004
+			public const int ic_arrow_back_black_24dp = 2131165188;
+			
+			// aapt resource value: 0x7F070005
+			public const int ic_close_red_24dp = 2131165189;
+			
+			// aapt resource value: 0x7F070006
+			public const int ic_image_broken = 2131165190;
+			
+			// aapt resource value: 0x7F070007
+			public const int ic_menu_white = 2131165191;
+			
+			// aapt resource value: 0x7F070008
+			public const int ic_notification = 2131165192;
+			
+			// aapt resource value: 0x7F070009
+			public const int ic_round_add_location_24px = 2131165193;
+			
+			// aapt resource value: 0x7F07000A
+			public const int pin = 2131165194;
+			
+			static Drawable()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Drawable()
+			{
+			}
+		}
+		
+		public partial class Id
+		{
+			
+			// aapt resource value: 0x7F080000
+			public const int ActDetailGroup = 2131230720;
+			
+			// aapt resource value: 0x7F080001
+			public const int AddIssue_Layout_Photo = 2131230721;
+			
+			// aapt resource value: 0x7F080002
+			public const int Adress_Text_Edit = 2131230722;
+			
+			// aapt resource value: 0x7F080003
+			public const int BlueConteiner_Text_Edit = 2131230723;
+			
+			// aapt resource value: 0x7F080004
+			public const int BunkerCount_Text_Edit = 2131230724;
+			
+			// aapt resource value: 0x7F080005
+			public const int CheckBoxMyAssignTo = 2131230725;
+			
+			// aapt resource value: 0x7F080006
+			public const int Date_Issue = 2131230726;
+			
+			// aapt resource value: 0x7F080007
+			public const int Date_Issue_Text = 2131230727;
+			
+			// aapt resource value: 0x7F080008
+			public const int EditInspectorIssue_Layout = 2131230728;
+			
+			// aapt resource value: 0x7F080009
+			public const int EditIssueButton = 2131230729;
+			
+			// aapt resource value: 0x7F08000A
+			public const int Fencing_Spiner = 2131230730;
+			
+			// aapt resource value: 0x7F08000B
+			public const int GreyConteiner_Text_Edit = 2131230731;
+			
+			// aapt resource value: 0x7F08000C
+			public const int HardCoating_Spiner = 2131230732;
+			
+			// aapt resource value: 0x7F08000D
+			public const int Issue_Status_Spiner = 2131230733;
+			
+			// aapt resource value: 0x7F08000E
+			public const int Latitude_Text_Edit = 2131230734;
+			
+			// aapt resource value: 0x7F08000F
+			public const int LoadingIndicator = 2131230735;
+			
+			// aapt resource value: 0x7F080010
+			public const int Longitude_Text_Edit = 2131230736;
+			
+			// aapt resource value: 0x7F080011
+			public const int PhotoRecyclerView = 2131230737;
+			
+			// aapt resource value: 0x7F080012
+			public const int Schedule_Spiner = 2131230738;
+			
+			// aapt resource value: 0x7F080013
+			public const int UpdateIssue_Button = 2131230739;
+			
+			// aapt resource value: 0x7F080014
+			public const int Upload_Photo = 2131230740;
+			
+			// aapt resource value: 0x7F080015
+			public const int Uploaded_Photo_Recycler = 2131230741;
+			
+			// aapt resource value: 0x7F080016
+			public const int about = 2131230742;
+			
+			// aapt resource value: 0x7F080017
+			public const int add = 2131230743;
+			
+			// aapt resource value: 0x7F080018
+			public const int appbar = 2131230744;
+			
+			// aapt resource value: 0x7F080019
+			public const int btnCancel = 2131230745;
+			
+			// aapt resource value: 0x7F08001A
+			public const int btnConfrim = 2131230746;
+			
+			// aapt resource value: 0x7F08001B
+			public const int btnNo = 2131230747;
+			
+			// aapt resource value: 0x7F08001D
+			public const int btnSave = 2131230749;
+			
+			// aapt resource value: 0x7F08001E
+			public const int btnSelectPhoto = 2131230750;
+			
+			// aapt resource value: 0x7F08001F
+			public const int btnYes = 2131230751;
+			
+			// aapt resource value: 0x7F080020
+			public const int btn_Add = 2131230752;
+			
+			// aapt resource value: 0x7F080021
+			public const int btn_authorization = 2131230753;
+			
+			// aapt resource value: 0x7F080022
+			public const int content_frame = 2131230754;
+			
+			// aapt resource value: 0x7F080023
+			public const int drawerLayout = 2131230755;
+			
+			// aapt resource value: 0x7F080024
+			public const int editIssue_Linear_Conteiner = 2131230756;
+			
+			// aapt resource value: 0x7F080025
+			public const int editIssue_RecicleView_PhotoAfter = 2131230757;
+			
+			// aapt resource value: 0x7F080026
+			public const int editIssue_RecicleView_PhotoBefore = 2131230758;
+			
+			// aapt resource value: 0x7F080027
+			public const int editIssue_Spinner_eventType = 2131230759;
+			
+			// aapt resource value: 0x7F080028
+			public const int editIssue_TxtView_Address = 2131230760;
+			
+			// aapt resource value: 0x7F080029
+			public const int editIssue_TxtView_Comment = 2131230761;
+			
+			// aapt resource value: 0x7F08002A
+			public const int editIssue_TxtView_Id = 2131230762;
+			
+			// aapt resource value: 0x7F08002B
+			public const int editIssue_TxtView_Latitude = 2131230763;
+			
+			// aapt resource value: 0x7F08002C
+			public const int editIssue_TxtView_Longtitude = 2131230764;
+			
+			// aapt resource value: 0x7F08002D
+			public const int exit = 2131230765;
+			
+			// aapt resource value: 0x7F08002E
+			public const int fabSearch = 2131230766;
+			
+			// aapt resource value: 0x7F08002F
+			public const int filter = 2131230767;
+			
+			// aapt resource value: 0x7F080030
+			public const int idIssue_Txt = 2131230768;
+			
+			// aapt resource value: 0x7F080031
+			public const int image = 2131230769;
+			
+			// aapt resource value: 0x7F080032
+			public const int imgDelete = 2131230770;
+			
+			// aapt resource value: 0x7F080033
+			public const int imgLocation = 2131230771;
+			
+			// aapt resource value: 0x7F080034
+			public const int imgPhoto = 2131230772;
+			
+			// aapt resource value: 0x7F080035
+			public const int img_visible_password = 2131230773;
+			
+			// aapt resource value: 0x7F080036
+			public const int issue = 2131230774;
+			
+			// aapt resource value: 0x7F080037
+			public const int labelAccuracy = 2131230775;
+			
+			// aapt resource value: 0x7F080038
+			public const int labelCoord = 2131230776;
+			
+			// aapt resource value: 0x7F080039
+			public const int layout = 2131230777;
+			
+			// aapt resource value: 0x7F08003A
+			public const int layoutApp = 2131230778;
+			
+			// aapt resource value: 0x7F08003B
+			public const int layoutComment = 2131230779;
+			
+			// aapt resource value: 0x7F08003C
+			public const int layoutConteiner = 2131230780;
+			
+			// aapt resource value: 0x7F08003D
+			public const int layoutLoading = 2131230781;
+			
+			// aapt resource value: 0x7F08003E
+			public const int layoutMapContent = 2131230782;
+			
+			// aapt resource value: 0x7F08003F
+			public const int layoutPhotoAfter = 2131230783;
+			
+			// aapt resource value: 0x7F080040
+			public const int layoutPhotoBefore = 2131230784;
+			
+			// aapt resource value: 0x7F080041
+			public const int layoutPhotos = 2131230785;
+			
+			// aapt resource value: 0x7F080042
+			public const int layout_authorization_activity = 2131230786;
+			
+			// aapt resource value: 0x7F080043
+			public const int layout_loading = 2131230787;
+			
+			// aapt resource value: 0x7F080044
+			public const int listViewIssues = 2131230788;
+			
+			// aapt resource value: 0x7F080045
+			public const int loadingLayout = 2131230789;
+			
+			// aapt resource value: 0x7F080046
+			public const int mailAccount = 2131230790;
+			
+			// aapt resource value: 0x7F080047
+			public const int map = 2131230791;
+			
+			// aapt resource value: 0x7F080048
+			public const int menu_search = 2131230792;
+			
+			// aapt resource value: 0x7F080049
+			public const int msgLabel = 2131230793;
+			
+			// aapt resource value: 0x7F08004A
+			public const int nameAccount = 2131230794;
+			
+			// aapt resource value: 0x7F08004B
+			public const int navigation_view = 2131230795;
+			
+			// aapt resource value: 0x7F08004C
+			public const int offline = 2131230796;
+			
+			// aapt resource value: 0x7F08004D
+			public const int photoAfterRecyclerView = 2131230797;
+			
+			// aapt resource value: 0x7F08004E
+			public const int photoBeforeRecyclerView = 2131230798;
+			
+			// aapt resource value: 0x7F08004F
+			public const int progressBarContainer = 2131230799;
+			
+			// aapt resource value: 0x7F080050
+			public const int progress_bar = 2131230800;
+			
+			// aapt resource value: 0x7F080051
+			public const int rAssociatedProject = 2131230801;
+			
+			// aapt resource value: 0x7F080052
+			public const int rByAlphabet = 2131230802;
+			
+			// aapt resource value: 0x7F080053
+			public const int rByDistance = 2131230803;
+			
+			// aapt resource value: 0x7F080054
+			public const int rByLastCheckupDate = 2131230804;
+			
+			// aapt resource value: 0x7F080055
+			public const int radio_group1 = 2131230805;
+			
+			// aapt resource value: 0x7F080056
+			public const int radio_group2 = 2131230806;
+			
+			// aapt resource value: 0x7F080057
+			public const int radio_group3 = 2131230807;
+			
+			// aapt resource value: 0x7F080058
+			public const int rbExport1 = 2131230808;
+			
+			// aapt resource value: 0x7F080059
+			public const int rbExportNull = 2131230809;
+			
+			// aapt resource value: 0x7F08005A
+			public const int recyclerAttachment = 2131230810;
+			
+			// aapt resource value: 0x7F08005B
+			public const int refreshView = 2131230811;
+			
+			// aapt resource value: 0x7F08005C
+			public const int relativeLayoutPhoto = 2131230812;
+			
+			// aapt resource value: 0x7F08005D
+			public const int rm = 2131230813;
+			
+			// aapt resource value: 0x7F08005E
+			public const int rootLayoutActivity = 2131230814;
+			
+			// aapt resource value: 0x7F08005F
+			public const int rНewerFirst = 2131230815;
+			
+			// aapt resource value: 0x7F080060
+			public const int searchEditText = 2131230816;
+			
+			// aapt resource value: 0x7F080061
+			public const int search_view = 2131230817;
+			
+			// aapt resource value: 0x7F080062
+			public const int spEventType = 2131230818;
+			
+			// aapt resource value: 0x7F080063
+			public const int spFencing = 2131230819;
+			
+			// aapt resource value: 0x7F080064
+			public const int spGoMr = 2131230820;
+			
+			// aapt resource value: 0x7F080065
+			public const int spHardCoating = 2131230821;
+			
+			// aapt resource value: 0x7F080066
+			public const int spSchedule = 2131230822;
+			
+			// aapt resource value: 0x7F080067
+			public const int tabLayout = 2131230823;
+			
+			// aapt resource value: 0x7F080068
+			public const int textListMessage = 2131230824;
+			
+			// aapt resource value: 0x7F080069
+			public const int toolBar = 2131230825;
+			
+			// aapt resource value: 0x7F08006A
+			public const int toolbar = 2131230826;
+			
+			// aapt resource value: 0x7F08006B
+			public const int txtAdress = 2131230827;
+			
+			// aapt resource value: 0x7F08006C
+			public const int txtComment = 2131230828;
+			
+			// aapt resource value: 0x7F08006D
+			public const int txtCountBlueConteiner = 2131230829;
+			
+			// aapt resource value: 0x7F08006E
+			public const int txtCountBunker = 2131230830;
+			
+			// aapt resource value: 0x7F08006F
+			public const int txtCountGreyConteiner = 2131230831;
+			
+			// aapt resource value: 0x7F080070
+			public const int txtId = 2131230832;
+			
+			// aapt resource value: 0x7F080071
+			public const int txtSubject = 2131230833;
+			
+			// aapt resource value: 0x7F080072
+			public const int txtViewIssueId = 2131230834;
+			
+			// aapt resource value: 0x7F080073
+			public const int txtViewProjectName = 2131230835;
+			
+			// aapt resource value: 0x7F080074
+			public const int txtViewSubject = 2131230836;
+			
+			// aapt resource value: 0x7F080075
+			public const int txt_login = 2131230837;
+			
+			// aapt resource value: 0x7F080076
+			public const int txt_lt_login = 2131230838;
+			
+			// aapt resource value: 0x7F080077
+			public const int txt_lt_password = 2131230839;
+			
+			// aapt resource value: 0x7F080078
+			public const int txt_password = 2131230840;
+			
+			// aapt resource value: 0x7F08001C
+			public const int upload = 2131230748;
+			
+			// aapt resource value: 0x7F080079
+			public const int uploadPhoto = 2131230841;
+			
+			// aapt resource value: 0x7F08007A
+			public const int uploadPhotoBefore = 2131230842;
+			
+			// aapt resource value: 0x7F08007B
+			public const int uploadPhotoUfter = 2131230843;
+			
+			// aapt resource value: 0x7F08007C
+			public const int verision = 2131230844;
+			
+			// aapt resource value: 0x7F08007D
+			public const int viewPage = 2131230845;
+			
+			// aapt resource value: 0x7F08007E
+			public const int viewPager = 2131230846;
+			
+			static Id()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Id()
+			{
+			}
+		}
+		
+		public partial class Layout
+		{
+			
+			// aapt resource value: 0x7F0B0000
+			public const int ActivityEditDrawerIssue = 2131427328;
+			
+			// aapt resource value: 0x7F0B0001
+			public const int Checkup_Fragment = 2131427329;
+			
+			// aapt resource value: 0x7F0B0002
+			public const int FiltSortLayout = 2131427330;
+			
+			// aapt resource value: 0x7F0B0003
+			public const int ItemSlidePhotoConfirm = 2131427331;
+			
+			// aapt resource value: 0x7F0B0004
+			public const int Map = 2131427332;
+			
+			// aapt resource value: 0x7F0B0005
+			public const int activity_editinspectorissue = 2131427333;
+			
+			// aapt resource value: 0x7F0B0006
+			public const int activity_main = 2131427334;
+			
+			// aapt resource value: 0x7F0B0007
+			public const int activity_slide_photos = 2131427335;
+			
+			// aapt resource value: 0x7F0B0008
+			public const int add_app = 2131427336;
+			
+			// aapt resource value: 0x7F0B0009
+			public const int card_photo_item = 2131427337;
+			
+			// aapt resource value: 0x7F0B000A
+			public const int cell_menu_issue = 2131427338;
+			
+			// aapt resource value: 0x7F0B000B
+			public const int custom_message_info = 2131427339;
+			
+			// aapt resource value: 0x7F0B000C
+			public const int footer_view = 2131427340;
+			
+			// aapt resource value: 0x7F0B000D
+			public const int fragment_checkup_barrier = 2131427341;
+			
+			// aapt resource value: 0x7F0B000E
+			public const int fragment_list_events = 2131427342;
+			
+			// aapt resource value: 0x7F0B000F
+			public const int layout_authorization = 2131427343;
+			
+			// aapt resource value: 0x7F0B0010
+			public const int layout_checkup = 2131427344;
+			
+			// aapt resource value: 0x7F0B0011
+			public const int nav_header = 2131427345;
+			
+			// aapt resource value: 0x7F0B0012
+			public const int search_view = 2131427346;
+			
+			static Layout()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Layout()
+			{
+			}
+		}
+		
+		public partial class Menu
+		{
+			
+			// aapt resource value: 0x7F0C0000
+			public const int bottom_navigation = 2131492864;
+			
+			// aapt resource value: 0x7F0C0001
+			public const int bottom_navigationCotrol = 2131492865;
+			
+			// aapt resource value: 0x7F0C0002
+			public const int issue = 2131492866;
+			
+			// aapt resource value: 0x7F0C0003
+			public const int issue_controller = 2131492867;
+			
+			static Menu()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Menu()
+			{
+			}
+		}
+		
+		public partial class Mipmap
+		{
+			
+			// aapt resource value: 0x7F0D0000
+			public const int Item_BackRed = 2131558400;
+			
+			// aapt resource value: 0x7F0D0001
+			public const int Item_Hide = 2131558401;
+			
+			// aapt resource value: 0x7F0D0002
+			public const int Item_Show = 2131558402;
+			
+			static Mipmap()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Mipmap()
+			{
+			}
+		}
+		
+		public partial class String
+		{
+			
+			// aapt resource value: 0x7F0F0000
+			public const int app_name = 2131689472;
+			
+			// aapt resource value: 0x7F0F0001
+			public const int rm_title = 2131689473;
+			
+			static String()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private String()
+			{
+			}
+		}
+		
+		public partial class Style
+		{
+			
+			// aapt resource value: 0x7F100000
+			public const int StandartBottomSheetDialog = 2131755008;
+			
+			// aapt resource value: 0x7F100001
+			public const int Theme_DesignDemo = 2131755009;
+			
+			// aapt resource value: 0x7F100002
+			public const int Theme_Splash = 2131755010;
+			
+			static Style()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Style()
+			{
+			}
+		}
+		
 		public partial class Styleable
 		{
+			
+			public static int[] ActionBar;
+			public static int[] ActionBarLayout;
+			public static int[] ActionMenuItemView;
+			public static int[] ActionMenuView;
+			public static int[] ActionMode;
+			public static int[] ActivityChooserView;
+			public static int[] AlertDialog;
+			public static int[] AnimatedStateListDrawableCompat;
+			public static int[] AnimatedStateListDrawableItem;
+			public static int[] AnimatedStateListDrawableTransition;
+			public static int[] AppBarLayout;
+			public static int[] AppBarLayoutStates;
+			public static int[] AppBarLayout_Layout;
+			public static int[] AppCompatImageView;
+			public static int[] AppCompatSeekBar;
+			public static int[] AppCompatTextHelper;
+			public static int[] AppCompatTextView;
+			public static int[] AppCompatTheme;
+			public static int[] BottomAppBar;
+			public static int[] BottomNavigationView;
+			public static int[] BottomSheetBehavior_Layout;
+			public static int[] ButtonBarLayout;
+			public static int[] CardView;
+			public static int[] Chip;
+			public static int[] ChipGroup;
+			public static int[] CollapsingToolbarLayout;
+			public static int[] CollapsingToolbarLayout_Layout;
+			public static int[] ColorStateListItem;
+			public static int[] CompoundButton;
+			public static int[] ConstraintLayout_Layout;
+			public static int[] ConstraintLayout_placeholder;
+			public static int[] ConstraintSet;
+			public static int[] CoordinatorLayout;
+			public static int[] CoordinatorLayout_Layout;
+			public static int[] DesignTheme;
+			public static int[] DrawerArrowToggle;
+			public static int[] FloatingActionButton;
+			public static int[] FloatingActionButton_Behavior_Layout;
+			public static int[] FlowLayout;
+			public static int[] FontFamily;
+			public static int[] FontFamilyFont;
+			public static int[] ForegroundLinearLayout;
+			public static int[] GradientColor;
+			public static int[] GradientColorItem;
+			public static int[] LinearConstraintLayout;
+			public static int[] LinearLayoutCompat;
+			public static int[] LinearLayoutCompat_Layout;
+			public static int[] ListPopupWindow;
+			public static int[] LoadingImageView;
+			public static int[] MapAttrs;
+			public static int[] MaterialButton;
+			public static int[] MaterialCardView;
+			public static int[] MaterialComponentsTheme;
+			public static int[] MaterialSpinner;
+			public static int[] MenuGroup;
+			public static int[] MenuItem;
+			public static int[] MenuView;
+			public static int[] NavigationView;
+			public static int[] PopupWindow;
+			public static int[] PopupWindowBackgroundState;
+			public static int[] RecycleListView;
+			public static int[] RecyclerView;
+			public static int[] ScrimInsetsFrameLayout;
+			public static int[] ScrollingViewBehavior_Layout;
+			public static int[] SearchView;
+			public static int[] SignInButton;
+			public static int[] SimpleSearchView;
+			public static int[] Snackbar;
+			public static int[] SnackbarLayout;
+			public static int[] Spinner;
+			public static int[] StateListDrawable;
+			public static int[] StateListDrawableItem;
+			public static int[] SwitchCompat;
+			public static int[] TabItem;
+			public static int[] TabLayout;
+			public static int[] TextAppearance;
+			public static int[] TextInputLayout;
+			public static int[] ThemeEnforcement;
+			public static int[] Toolbar;
+			public static int[] View;
+			public static int[] ViewBackgroundHelper;
+			public static int[] ViewStubCompat;
 			
 			static Styleable()
 			{

@@ -19,6 +19,8 @@ namespace MapCheck.Core.Framework.Helpers
         /// <summary>
         /// Ошибка отправки
         /// </summary>
-        ErrorSend
+        ErrorSend,
+        Sended = Send,
+        Error = ErrorSend
     };
 }

@@ -6,6 +6,8 @@ namespace MapCheck.Core.Framework.Helpers
     public enum VisibleType
     {
         Visible = 0,
-        Invisible = 1
+        Invisible = 1,
+        Show = Visible,
+        Hide = Invisible
     };
 }

@@ -577,7 +577,7 @@ namespace MapCheck.Droid.Activitys
                     SplashScreen.Database.AddCheckup.Inser(new Core.Framework.DomainModel.AddCheckup
                     {
                         Json = JsonConvert.SerializeObject(AddCheckup),
-                        SendType = (int)DataBase.Enums.SendType.Issue_Checkups
+                        SendType = (int)Core.Framework.Helpers.SendType.NotSend
                     });
 
                     // The issue id is read back from the text view, so it must stay the plain
@@ -598,7 +598,7 @@ namespace MapCheck.Droid.Activitys
                         AddedId = IssueLocalDB.AddedId,
                         StatusId = IssueLocalDB.StatusId,
                         IsUpdate = IssueLocalDB.IsUpdate,
-                        VisibleType = (int)DataBase.Enums.VisibleType.Its_not_editable /*Показывать его больше не нужно*/
+                        VisibleType = (int)Core.Framework.Helpers.VisibleType.Invisible /*Показывать его больше не нужно*/
                     });
 
                     MainActivity.GetToast(this, "Изменения успешно внесены");

@@ -30,7 +30,6 @@ using MapCheck.Droid.Adapters;
 using MapCheck.Droid.BroadcastRecevers;
 using MapCheck.Droid.Fragments;
 using MapCheck.Droid.Framework.Helpers;
-using MapCheck.Droid.Helpers;
 using MapCheck.Droid.Listeners;
 using MapCheck.Droid.Services;
 using MapCheck.Droid.Views;
@@ -40,6 +39,8 @@ using Plugin.Geolocator.Abstractions;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Plugin.Permissions;
+using AddIssue = MapCheck.Core.Framework.DomainModel.AddIssue;
+using DatePickerDialog = Com.Wdullaer.Materialdatetimepicker.Date.DatePickerDialog;
 
 namespace MapCheck.Droid.Activitys
 {

@@ -16,7 +16,6 @@ using Android.Support.V7.App;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
-using MapCheck.Core.Enums;
 using MapCheck.Core.Framework.Api.Models;
 using MapCheck.Core.Framework.DomainModel;
 using MapCheck.Droid.BroadcastRecevers;
@@ -31,6 +30,7 @@ using Plugin.CurrentActivity;
 using Xamarin.Essentials;
 using static Android.Widget.AdapterView;
 using static Android.Widget.TextView;
+using MapFragment = MapCheck.Droid.Fragments.MapFragment;
 
 namespace MapCheck.Droid.Activitys
 {

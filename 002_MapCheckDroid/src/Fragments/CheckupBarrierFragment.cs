@@ -9,7 +9,6 @@ using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
 using MapCheck.Core.Framework.Api.Models;
-using MapCheck.Core.Framework.Api.Services;
 using MapCheck.Core.Framework.DomainModel;
 using MapCheck.Droid.Activitys;
 using MapCheck.Droid.Adapters;
@@ -158,12 +157,12 @@ namespace MapCheck.Droid.Fragments
                 // of this screen being closed.
                 Activity.OnBackPressed();
 
-                global::Android.Content.Intent serviceIntent = new global::Android.Content.Intent(Activity, typeof(MapCheck.Android.Services.OneCheckupSendService));
+                global::Android.Content.Intent serviceIntent = new global::Android.Content.Intent(Activity, typeof(MapCheck.Droid.Services.OneCheckupSendService));
                 serviceIntent.PutExtra("IntentChecupId", checkupId);
                 serviceIntent.PutExtra("IntentChecupSubject", subject);
                 // Queuing only runs if every step above succeeded; an exception skips it and is
                 // reported to App Center without a message to the user.
-                MapCheck.Android.Services.OneCheckupSendService.EnqueueWork(Activity, serviceIntent);
+                MapCheck.Droid.Services.OneCheckupSendService.EnqueueWork(Activity, serviceIntent);
 
             }
             catch (Exception ex)

@@ -7,7 +7,7 @@ using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
 using FR.Ganfra.Materialspinner;
-using MapCheck.Android.Services;
+using MapCheck.Droid.Services;
 using MapCheck.Core.Framework;
 using MapCheck.Core.Framework.Api.Models;
 using MapCheck.Core.Framework.Database.DAL.Classes;
@@ -27,7 +27,6 @@ using Android.Graphics;
 using Android.Content;
 using Android.Support.V7.Widget;
 using MapCheck.Droid.Views;
-using MapCheck.Core.Common;
 
 namespace MapCheck.Droid.Fragments
 {
@@ -247,12 +246,12 @@ namespace MapCheck.Droid.Fragments
                 MainActivity.GetToast(Activity, "Изменения успешно сохранены");
 
                 // Запуск сервиса по отправке
-                Intent serviceIntent = new Intent(Activity, typeof(Android.Services.OneCheckupSendService));
+                Intent serviceIntent = new Intent(Activity, typeof(OneCheckupSendService));
                 serviceIntent.PutExtra("IntentChecupId", id);
                 serviceIntent.PutExtra("IntentChecupSubject", subject);
                 // The job gets the local row id and the subject, not the JSON itself; the service
                 // reads the saved record by id.
-                Android.Services.OneCheckupSendService.EnqueueWork(Activity, serviceIntent);
+                OneCheckupSendService.EnqueueWork(Activity, serviceIntent);
 
                 // Выходим
                 Activity.OnBackPressed();

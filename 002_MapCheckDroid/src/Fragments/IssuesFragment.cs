@@ -17,7 +17,6 @@ using Android.Views.InputMethods;
 using Android.Widget;
 using Microsoft.AppCenter.Crashes;
 using MapCheck.Core.Framework.Api.Models;
-using MapCheck.Core.Framework.Controller;
 using MapCheck.Core.Framework.DomainModel;
 using MapCheck.Core.Framework.Helpers.Models;
 using MapCheck.Droid.Activitys;
@@ -273,7 +272,7 @@ namespace MapCheck.Droid.Fragments
                     intent.PutExtra("IntentIssueSubject", item.Subject);
                     // The comment passed to the checkup editor is the value of custom field 64, or
                     // null when the issue has no such field.
-                    intent.PutExtra("IntentIssueComment", item.CustomFields.FirstOrDefault(v => v.Id == 64)?.Value);
+                    intent.PutExtra("IntentIssueComment", (string)item.CustomFields.FirstOrDefault(v => v.Id == 64)?.Value);
                 }
                 intent.PutExtra("IntentItemId", item.Id);
                 this.Activity.StartActivity(intent);

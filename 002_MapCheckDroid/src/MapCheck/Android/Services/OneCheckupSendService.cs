@@ -17,7 +17,7 @@ using Android.Runtime;
 using Android.Support.V4.App;
 using Java.Lang;
 
-namespace MapCheck.Android.Services {
+namespace MapCheck.Droid.Services {
 	[Service(Exported = true, Permission = "android.permission.BIND_JOB_SERVICE")]
 	[IntentFilter(new[] { "com.example.mapcheck.OneCheckupSendService" })]
 	public class OneCheckupSendService : JobIntentService {

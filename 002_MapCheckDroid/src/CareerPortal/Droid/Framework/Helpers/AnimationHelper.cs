@@ -2,6 +2,7 @@ using System;
 using Android.App;
 using Android.Views;
 using Android.Views.Animations;
+using MapCheck.Droid;
 
 namespace CareerPortal.Droid.Framework.Helpers {
 	/// <summary>
