@@ -19,7 +19,7 @@ namespace MapCheck.Device
     /// </summary>
     public class Device : IDisposable
     {
-        private static readonly string[] ProcessAssemblies = { "MapCheck.Device", "MapCheck.Droid", "MapCheck.Core.Framework", "Android.Stubs" };
+        private static readonly string[] ProcessAssemblies = { "MapCheck.Device", "MapCheck.Droid", "MapCheck.Core.Framework", "SQLite-net", "Android.Stubs" };
         private readonly object phone;
         private readonly Type type;
 
