@@ -3,6 +3,7 @@
 // switched off.
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Plugin.Geolocator.Abstractions;
@@ -42,30 +43,34 @@ namespace Plugin.Geolocator
 {
     public static class CrossGeolocator
     {
+        // The first use also answers Xamarin.Essentials' Geolocation from the same setting.
+        static CrossGeolocator()
+        {
+            Xamarin.Essentials.DeviceGeolocation.Apply();
+        }
+
         public static IGeolocator Current { get; } = new DeviceGeolocator();
+
+        // DEVICE_LOCATION as numbers (lat, lon[, accuracy]), or null when the GPS is off.
+        internal static double[] Fix()
+        {
+            var setting = Environment.GetEnvironmentVariable("DEVICE_LOCATION");
+            return string.IsNullOrEmpty(setting) ? null : setting.Split(',').Select(p => double.Parse(p, CultureInfo.InvariantCulture)).ToArray();
+        }
 
         class DeviceGeolocator : IGeolocator
         {
             public event EventHandler<PositionEventArgs> PositionChanged;
 
-            static string Setting => Environment.GetEnvironmentVariable("DEVICE_LOCATION");
-
             public bool IsGeolocationAvailable => true;
 
-            public bool IsGeolocationEnabled => !string.IsNullOrEmpty(Setting);
+            public bool IsGeolocationEnabled => Fix() != null;
 
             // With the GPS off no fix comes: null, which the callers report as "no location".
             public Task<Position> GetPositionAsync(TimeSpan? timeout = null, CancellationToken? token = null, bool includeHeading = false)
             {
-                if (!IsGeolocationEnabled)
-                    return Task.FromResult<Position>(null);
-                var parts = Setting.Split(',');
-                var position = new Position
-                {
-                    Latitude = double.Parse(parts[0], CultureInfo.InvariantCulture),
-                    Longitude = double.Parse(parts[1], CultureInfo.InvariantCulture)
-                };
-                return Task.FromResult(position);
+                var fix = Fix();
+                return Task.FromResult(fix == null ? null : new Position { Latitude = fix[0], Longitude = fix[1] });
             }
 
             // The device stands still, so no position updates follow.
