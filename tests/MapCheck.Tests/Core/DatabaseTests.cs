@@ -128,6 +128,7 @@ namespace MapCheck.Tests.Core
 
         [Theory]
         [InlineData(-1, "ЛЕНИНА", null, null, null, false, "1,3")]
+        [InlineData(-1, "3", null, null, null, false, "3")]
         [InlineData(-1, null, "Юг", null, null, false, "2,3")]
         [InlineData(-1, null, null, "false", null, false, "-1,1")]
         [InlineData(-1, null, null, null, "12", false, "2")]
@@ -160,6 +161,7 @@ namespace MapCheck.Tests.Core
 
         [Theory]
         [InlineData("ленина", null, null, null, 2)]
+        [InlineData("2", null, null, null, 1)]
         [InlineData(null, "Юг", null, null, 2)]
         [InlineData(null, null, "true", "12", 1)]
         public void Issue_GetCountByStatus_CountsFilteredRows(string filter, string project, string export, string assignee, int expected)

@@ -85,14 +85,14 @@ namespace MapCheck.Core.Framework.Database.DAL.Classes
             List<Issue> list;
             var query = "SELECT * FROM Issue WHERE UserId == " + userId;
             var args = new List<object>();
-            // An all-digit filter does not match on subject; it adds the same StatusId condition
-            // that is added again further down.
+            // An all-digit filter matches the issue number, as the server's search does.
             bool isNum = IsDigitsOnly(filter);
             if (!string.IsNullOrEmpty(filter))
             {
                 if (isNum)
                 {
-                    query += " AND StatusId = " + statusId;
+                    query += " AND Id = ?";
+                    args.Add(filter);
                 }
                 else
                 {
@@ -165,7 +165,8 @@ namespace MapCheck.Core.Framework.Database.DAL.Classes
             {
                 if (isNum)
                 {
-                    query += " AND StatusId = " + statusId;
+                    query += " AND Id = ?";
+                    args.Add(filter);
                 }
                 else
                 {
@@ -282,7 +283,8 @@ namespace MapCheck.Core.Framework.Database.DAL.Classes
             {
                 if (isNum)
                 {
-                    queryForDist += " AND StatusId = " + statusId;
+                    queryForDist += " AND Id = ?";
+                    args.Add(filter);
                 }
                 else
                 {
