@@ -116,6 +116,7 @@ namespace MapCheck.Device
                     case "click": return Ui.Click(Arg(1));
                     case "type": return Ui.Type(Arg(1), Rest(2));
                     case "select": return Ui.Select(Arg(1), int.Parse(Arg(2)));
+                    case "scroll": return Ui.Scroll(Arg(1), int.Parse(Arg(2)));
                     case "check": return Ui.Check(Arg(1));
                     case "menu": return Ui.Menu(Arg(1));
                     case "nav": return Ui.Nav(Arg(1));

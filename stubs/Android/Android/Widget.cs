@@ -279,6 +279,16 @@ namespace Android.Widget
 
         public event EventHandler<CheckedChangeEventArgs> CheckedChange;
 
+        private static int generatedId;
+
+        /// <summary>A radio button added without an id gets a generated one, as Android's group gives it.</summary>
+        public override void AddView(View child, int index)
+        {
+            if (child is RadioButton && child.Id == 0)
+                child.Id = ++generatedId;
+            base.AddView(child, index);
+        }
+
         /// <summary>One checked button at a time; the group tells its listeners.</summary>
         internal void ChildChecked(CompoundButton button)
         {

@@ -196,6 +196,12 @@ namespace AndroidStub
             });
         }
 
+        /// <summary>The user scrolls the list until row n shows, without tapping it.</summary>
+        public static string Scroll(string name, int n)
+        {
+            return Act(() => (Find(name) as AbsListView ?? throw new InvalidOperationException(name + " is not a list")).ScrollTo(n));
+        }
+
         /// <summary>Item n of a spinner, list, recycler, pager, tab bar or radio group.</summary>
         public static string Select(string name, int n)
         {

@@ -362,6 +362,9 @@ namespace Android.Support.V4.Content
     {
         public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file)
         {
+            // As Android: only an authority the manifest declares has a provider.
+            if (!Android.Content.PM.PackageManager.Manifest.Descendants("provider").Any(p => (string)p.Attribute(Res.AndroidNs + "authorities") == authority))
+                throw new ArgumentException("Couldn't find meta-data for provider with authority " + authority);
             return new Android.Net.FileUri(file.Path);
         }
     }
