@@ -3,10 +3,8 @@
 // same Host header); the data is loaded from seed.json at start and kept in memory.
 using System.Globalization;
 using System.Text;
-using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
-using System.Text.Unicode;
 
 namespace MapCheck.Server
 {
@@ -18,15 +16,14 @@ namespace MapCheck.Server
         }
 
         /// <summary>
-        /// Builds the server with a fresh copy of the seed (seed.json beside the assembly by default).
+        /// Builds the server with a fresh copy of the seed (seed.json beside the assembly).
         /// </summary>
-        public static WebApplication Build(string[] args, string seedPath = null)
+        public static WebApplication Build(string[] args)
         {
             var builder = WebApplication.CreateBuilder(args);
             builder.Logging.ClearProviders();
-            builder.Services.ConfigureHttpJsonOptions(o => o.SerializerOptions.Encoder = JavaScriptEncoder.Create(UnicodeRanges.All));
             var app = builder.Build();
-            var db = JsonSerializer.Deserialize<Seed>(File.ReadAllText(seedPath ?? Path.Combine(AppContext.BaseDirectory, "seed.json")),
+            var db = JsonSerializer.Deserialize<Seed>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")),
                 new JsonSerializerOptions { PropertyNameCaseInsensitive = true, IncludeFields = true });
             new MapCheckServer(db).Map(app);
             return app;
@@ -66,19 +63,16 @@ namespace MapCheck.Server
             app.MapGet("/api_checkups/user_current_data.json", (HttpRequest r) =>
             {
                 var u = Caller(r);
-                return new { user = new { id = u.Id, login = u.Login, firstname = u.FirstName, lastname = u.LastName, email = u.Email, organization = u.Organization }, role = u.Role.ToString() };
+                return new { user = new { id = u.Id, firstname = u.FirstName, lastname = u.LastName, email = u.Email }, role = u.Role.ToString() };
             });
 
-            app.MapGet("/projects.json", (int? limit, int? offset) => new
+            app.MapGet("/projects.json", (int limit, int offset) => new
             {
-                projects = db.Projects.Skip(offset ?? 0).Take(limit ?? 25).Select(p => new
+                projects = db.Projects.Skip(offset).Take(limit).Select(p => new
                 {
-                    id = p.Id, name = p.Name, identifier = p.Identifier, status = 1, custom_fields = Fields(p.Fields),
-                    parent = p.Parent == null ? null : new { id = p.Parent.Value, name = db.Projects.First(x => x.Id == p.Parent).Name }
+                    id = p.Id, name = p.Name, custom_fields = Fields(p.Fields), parent = p.Parent == null ? null : new { id = p.Parent.Value }
                 }),
-                total_count = db.Projects.Count,
-                offset = offset ?? 0,
-                limit = limit ?? 25
+                total_count = db.Projects.Count
             });
 
             app.MapGet("/api_checkups_issues", (HttpRequest r) =>
@@ -106,11 +100,8 @@ namespace MapCheck.Server
                 var number = int.TryParse(q["page_number"], out var n) ? n : 1;
                 return new
                 {
-                    issues = all.Skip((number - 1) * size).Take(size).Select(i => Json(i, u, false)),
-                    total_count = all.Count,
-                    offset = (number - 1) * size,
-                    limit = size,
-                    pagination = new { issues_count = all.Count, offset = size, pages_count = (all.Count + size - 1) / size, page_number = number }
+                    issues = all.Skip((number - 1) * size).Take(size).Select(Json),
+                    pagination = new { issues_count = all.Count, pages_count = (all.Count + size - 1) / size, page_number = number }
                 };
             });
 
@@ -123,47 +114,44 @@ namespace MapCheck.Server
                     && Math.Abs(Number(i.Fields.GetValueOrDefault(34)) - Number(q["longitude"])) <= Number(q["longitudeDelta"]) / 2);
                 if (q["assigned_to_id"].Count > 0)
                     list = list.Where(i => i.Assigned == Assignee(q["assigned_to_id"], u));
-                var items = list.Select(i => new { id = i.Id, subject = i.Subject, latitude = i.Fields[33], longitude = i.Fields[34], custom_fields = Fields(i.Fields) }).ToList();
-                return new { count = items.Count, status = "ok", issues = items, user_role_id = new[] { u.Role } };
+                var items = list.Select(i => new { id = i.Id, subject = i.Subject, latitude = i.Fields[33], longitude = i.Fields[34], custom_fields = Fields(i.Fields) });
+                return new { issues = items, user_role_id = new[] { u.Role } };
             });
 
-            app.MapGet("/issues/{id:int}.json", (int id, HttpRequest r) =>
+            app.MapGet("/issues/{id:int}.json", (int id) =>
             {
                 var i = db.Issues.FirstOrDefault(x => x.Id == id);
-                return i == null ? NotFound() : Results.Json(new { issue = Json(i, Caller(r), true) });
+                return i == null ? Results.NotFound() : Results.Json(new { issue = Json(i) });
             });
 
             app.MapPost("/issues.json", async (HttpRequest r) =>
             {
-                var u = Caller(r);
                 var b = (await JsonNode.ParseAsync(r.Body))?["issue"];
                 var project = (int?)b?["project_id"] ?? 0;
                 if (db.Projects.All(p => p.Id != project))
                     return Results.Json(new { errors = new[] { "Project is invalid" } }, statusCode: 422);
                 var i = new Issue
                 {
-                    Id = db.Issues.Max(x => x.Id) + 1, Project = project, Author = u.Id, Created = Now(),
-                    Status = (int?)b["status_id"] ?? 1, Tracker = (int?)b["tracker_id"] ?? 1, Priority = (int?)b["priority_id"] ?? 2,
-                    Subject = (string)b["subject"] ?? "", Start = (string)b["start_date"], Due = (string)b["due_date"]
+                    Id = db.Issues.Max(x => x.Id) + 1, Project = project,
+                    Status = (int?)b["status_id"] ?? 1, Subject = (string)b["subject"] ?? "", Due = (string)b["due_date"]
                 };
                 // The outer custom fields win over their copy under issue.issue.
-                Apply(i, b["custom_fields"] ?? b["issue"]?["custom_fields"], b["uploads"], u);
+                Apply(i, b["custom_fields"] ?? b["issue"]?["custom_fields"], b["uploads"]);
                 db.Issues.Add(i);
-                return Results.Json(new { issue = Json(i, u, true) }, statusCode: 201);
+                return Results.Json(new { issue = Json(i) }, statusCode: 201);
             });
 
             app.MapPut("/issues/{id:int}.json", async (int id, HttpRequest r) =>
             {
                 var i = db.Issues.FirstOrDefault(x => x.Id == id);
                 if (i == null)
-                    return NotFound();
+                    return Results.NotFound();
                 var b = (await JsonNode.ParseAsync(r.Body))?["issue"];
                 var status = (int?)b?["status_id"] ?? 0;
                 i.Status = status > 0 ? status : (int?)b?["status"]?["id"] ?? i.Status;
                 i.Subject = (string)b?["subject"] ?? i.Subject;
                 i.Due = (string)b?["due_date"] ?? i.Due;
-                i.Updated = Now();
-                Apply(i, b?["custom_fields"], b?["uploads"], Caller(r));
+                Apply(i, b?["custom_fields"], b?["uploads"]);
                 return Results.Ok();
             });
 
@@ -171,7 +159,7 @@ namespace MapCheck.Server
             {
                 var bytes = new MemoryStream();
                 await r.Body.CopyToAsync(bytes);
-                var token = uploads.Count + 1 + "." + Guid.NewGuid().ToString("N");
+                var token = Guid.NewGuid().ToString("N");
                 uploads[token] = bytes.ToArray();
                 return Results.Json(new { upload = new { token } }, statusCode: 201);
             });
@@ -182,7 +170,6 @@ namespace MapCheck.Server
             // Cleanups and obstacle reports; a repeat of the same issue, event and time is refused.
             app.MapPost("/api_checkups/checkups.json", async (HttpRequest r) =>
             {
-                var u = Caller(r);
                 var b = await JsonNode.ParseAsync(r.Body);
                 var i = db.Issues.FirstOrDefault(x => x.Id.ToString() == b?["issue_id"]?.ToString());
                 if (i == null)
@@ -196,10 +183,9 @@ namespace MapCheck.Server
                 i.LastCheckup = time.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
                 checkups.Add(new Checkup
                 {
-                    Id = checkups.Count + 1, Issue = i, Event = eventType, Created = created,
-                    Latitude = (string)c?["latitude"], Longitude = (string)c?["longitude"],
-                    Before = Attach(b["photo_before"], u),
-                    After = Attach(b["photo_after"], u) ?? (b["barrier_attachments"] as JsonArray)?.Select(a => Attach(a, u)).LastOrDefault(a => a != null)
+                    Issue = i, Event = eventType, Created = created, Latitude = (string)c?["latitude"], Longitude = (string)c?["longitude"],
+                    Before = Attach(b["photo_before"]),
+                    After = Attach(b["photo_after"]) ?? (b["barrier_attachments"] as JsonArray)?.Select(Attach).LastOrDefault(a => a != null)
                 });
                 return Results.Json(new { status = "ok" });
             });
@@ -214,12 +200,8 @@ namespace MapCheck.Server
                     status = "ok",
                     last_checkup = new
                     {
-                        id = c.Id, issue_id = id, issue_subject = c.Issue.Subject, latitude = c.Latitude, longitude = c.Longitude,
-                        blue_contaner_count = int.TryParse(c.Issue.Fields.GetValueOrDefault(21), out var blue) ? blue : 0,
-                        grey_contaner_count = int.TryParse(c.Issue.Fields.GetValueOrDefault(41), out var grey) ? grey : 0,
-                        created_date = c.Issue.LastCheckup,
-                        url_image_before = Url(c.Before), content_type_before = c.Before?.Type,
-                        url_image_after = Url(c.After), content_type_after = c.After?.Type
+                        issue_id = id, latitude = c.Latitude, longitude = c.Longitude, created_date = c.Issue.LastCheckup,
+                        url_image_before = Url(c.Before), url_image_after = Url(c.After)
                     }
                 });
             });
@@ -232,7 +214,6 @@ namespace MapCheck.Server
                     .Where(x => x.d <= 1000).OrderBy(x => x.d).Take(5).Select(x => new
                     {
                         value = x.a.Value,
-                        unrestricted_value = x.a.Value,
                         data = new
                         {
                             city = x.a.City, settlement = x.a.Settlement, street = x.a.Street, area = x.a.Area, fias_id = x.a.Fias,
@@ -261,20 +242,10 @@ namespace MapCheck.Server
             return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : double.NaN;
         }
 
-        private static string Now()
-        {
-            return DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture);
-        }
-
-        private static IResult NotFound()
-        {
-            return Results.Json(new { errors = new[] { "not found" } }, statusCode: 404);
-        }
-
         private IResult Download(int id)
         {
             var a = attached.Values.FirstOrDefault(x => x.Id == id);
-            return a == null ? Results.NotFound() : Results.Bytes(a.Bytes, a.Type);
+            return a == null ? Results.NotFound() : Results.Bytes(a.Bytes);
         }
 
         private static string Url(Attachment a)
@@ -282,55 +253,38 @@ namespace MapCheck.Server
             return a == null ? null : $"{Host}/attachments/download/{a.Id}/{Uri.EscapeDataString(a.Name)}";
         }
 
-        private object Fields(Dictionary<int, string> fields)
+        private static object Fields(Dictionary<int, string> fields)
         {
-            return fields.OrderBy(f => f.Key).Select(f => new { id = f.Key, name = db.Fields.GetValueOrDefault(f.Key), multiple = false, value = f.Value });
+            return fields.Select(f => new { id = f.Key, value = f.Value });
         }
 
-        private object Ref(int? userId)
-        {
-            var u = db.Users.FirstOrDefault(x => x.Id == userId);
-            return u == null ? null : new { id = u.Id, name = u.FirstName + " " + u.LastName };
-        }
-
-        private object Json(Issue i, User caller, bool withFiles)
+        // Only the fields the app reads; the lists carry the attachments too, which the app ignores there.
+        private object Json(Issue i)
         {
             return new
             {
                 id = i.Id,
-                project = new { id = i.Project, name = db.Projects.First(p => p.Id == i.Project).Name },
-                tracker = new { id = i.Tracker, name = db.Trackers.GetValueOrDefault(i.Tracker) },
+                project = new { name = db.Projects.First(p => p.Id == i.Project).Name },
                 status_id = i.Status,
                 status = new { id = i.Status, name = db.Statuses.GetValueOrDefault(i.Status) },
-                priority = new { id = i.Priority, name = db.Priorities.GetValueOrDefault(i.Priority) },
-                author = Ref(i.Author),
-                assigned_to = Ref(i.Assigned),
+                assigned_to = i.Assigned == null ? null : new { id = i.Assigned },
                 subject = i.Subject,
-                start_date = i.Start,
                 due_date = i.Due,
-                done_ratio = 0,
                 custom_fields = Fields(i.Fields),
-                created_on = i.Created,
-                updated_on = i.Updated ?? i.Created,
-                role = new { ids = new[] { caller.Role } },
                 to_remove_today = i.Remove,
                 last_checkup_time = i.LastCheckup,
-                attachments = withFiles ? i.Files.Select(a => new
-                {
-                    id = a.Id, filename = a.Name, filesize = a.Bytes.Length, content_type = a.Type, description = "",
-                    content_url = Url(a), thumbnail_url = $"{Host}/attachments/thumbnail/{a.Id}", author = Ref(a.Author), created_on = a.Created
-                }) : null
+                attachments = i.Files.Select(a => new { filesize = a.Bytes.Length, content_url = Url(a), thumbnail_url = $"{Host}/attachments/thumbnail/{a.Id}" })
             };
         }
 
         /// <summary>
         /// Sets custom field values by id (as strings) and turns upload tokens into attachments.
         /// </summary>
-        private void Apply(Issue i, JsonNode fields, JsonNode files, User u)
+        private void Apply(Issue i, JsonNode fields, JsonNode files)
         {
             foreach (var f in (fields as JsonArray) ?? new JsonArray())
                 i.Fields[(int)f["id"]] = f["value"]?.ToString() ?? "";
-            foreach (var a in ((files as JsonArray) ?? new JsonArray()).Select(f => Attach(f, u)))
+            foreach (var a in ((files as JsonArray) ?? new JsonArray()).Select(Attach))
                 if (a != null && !i.Files.Contains(a))
                     i.Files.Add(a);
         }
@@ -338,13 +292,13 @@ namespace MapCheck.Server
         /// <summary>
         /// The attachment made from an upload token; the same token always gives the same one.
         /// </summary>
-        private Attachment Attach(JsonNode upload, User u)
+        private Attachment Attach(JsonNode upload)
         {
             var token = (string)upload?["token"];
             if (token == null || !uploads.ContainsKey(token))
                 return null;
             if (!attached.TryGetValue(token, out var a))
-                attached[token] = a = new Attachment { Id = attached.Count + 1, Name = (string)upload["filename"] ?? token, Type = (string)upload["content_type"] ?? "application/octet-stream", Bytes = uploads[token], Author = u.Id, Created = Now() };
+                attached[token] = a = new Attachment { Id = attached.Count + 1, Name = (string)upload["filename"] ?? token, Bytes = uploads[token] };
             return a;
         }
 
@@ -353,7 +307,7 @@ namespace MapCheck.Server
         private class Seed
         {
             public List<User> Users;
-            public Dictionary<int, string> Statuses, Trackers, Priorities, Fields;
+            public Dictionary<int, string> Statuses;
             public List<Project> Projects;
             public List<Issue> Issues;
             public List<Address> Addresses;
@@ -362,22 +316,22 @@ namespace MapCheck.Server
         private class User
         {
             public int Id, Role;
-            public string Login, Password, FirstName, LastName, Email, Organization;
+            public string Login, Password, FirstName, LastName, Email;
         }
 
         private class Project
         {
             public int Id;
             public int? Parent;
-            public string Name, Identifier;
+            public string Name;
             public Dictionary<int, string> Fields = new Dictionary<int, string>();
         }
 
         private class Issue
         {
-            public int Id, Project, Status, Tracker = 1, Priority = 2, Author;
+            public int Id, Project, Status;
             public int? Assigned;
-            public string Subject, Start, Due, Created, Updated, LastCheckup;
+            public string Subject, Due, LastCheckup;
             public bool Remove;
             public Dictionary<int, string> Fields = new Dictionary<int, string>();
             public List<Attachment> Files = new List<Attachment>();
@@ -385,14 +339,13 @@ namespace MapCheck.Server
 
         private class Attachment
         {
-            public int Id, Author;
-            public string Name, Type, Created;
+            public int Id;
+            public string Name;
             public byte[] Bytes;
         }
 
         private class Checkup
         {
-            public int Id;
             public Issue Issue;
             public string Event, Created, Latitude, Longitude;
             public Attachment Before, After;

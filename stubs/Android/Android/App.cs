@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
@@ -18,7 +17,7 @@ namespace Android.App
         internal readonly Menu OptionsMenu = new Menu();
         internal bool Resumed;
         internal bool HasMenu;
-        private bool finishing;
+        internal bool Finishing;
         private bool menuPending;
 
         public Activity() : base(null)
@@ -39,12 +38,7 @@ namespace Android.App
 
         public virtual FragmentManager FragmentManager
         {
-            get { return new FragmentManager { Activity = this }; }
-        }
-
-        internal bool IsFinishing
-        {
-            get { return finishing; }
+            get { return new FragmentManager(); }
         }
 
         protected virtual void OnCreate(Bundle savedInstanceState)
@@ -102,7 +96,7 @@ namespace Android.App
             Host.Post(() =>
             {
                 menuPending = false;
-                if (finishing)
+                if (Finishing)
                     return;
                 HasMenu = true;
                 OptionsMenu.Items.Clear();
@@ -112,9 +106,9 @@ namespace Android.App
 
         public virtual void Finish()
         {
-            if (finishing)
+            if (Finishing)
                 return;
-            finishing = true;
+            Finishing = true;
             Host.Post(() =>
             {
                 bool wasTop = Host.Top == this;
@@ -161,7 +155,7 @@ namespace Android.App
             Host.Post(() => Launch(type, intent));
         }
 
-        internal static Activity Launch(Type type, Intent intent)
+        internal static void Launch(Type type, Intent intent)
         {
             var previous = Host.Top;
             if (previous != null && previous.Resumed)
@@ -171,16 +165,8 @@ namespace Android.App
             lock (Host.Activities)
                 Host.Activities.Add(activity);
             Host.AtHome = false;
-            try
-            {
-                activity.OnCreate(null);
-                activity.PerformResume();
-            }
-            catch (Exception ex)
-            {
-                Host.Crash(ex);
-            }
-            return activity;
+            activity.OnCreate(null);
+            activity.PerformResume();
         }
     }
 
@@ -210,10 +196,9 @@ namespace Android.App
 
     public class FragmentManager : Java.Lang.Object
     {
-        internal Activity Activity;
     }
 
-    public class Dialog : Java.Lang.Object, IDialogInterface
+    public class Dialog : Java.Lang.Object
     {
         internal static readonly List<Dialog> Open = new List<Dialog>();
         internal Context Owner;
@@ -250,9 +235,19 @@ namespace Android.App
             get { return ""; }
         }
 
+        /// <summary>The visible texts of the content view, but the buttons'.</summary>
         internal virtual string Message
         {
-            get { return string.Join(" ", ContentView?.Texts(false) ?? new string[0]); }
+            get
+            {
+                var texts = new List<string>();
+                ContentView?.Walk(v =>
+                {
+                    if (v is Android.Widget.TextView t && !(v is Android.Widget.Button) && t.Text.Length > 0)
+                        texts.Add(t.Text);
+                });
+                return string.Join(" ", texts);
+            }
         }
 
         /// <summary>Button texts and what pressing them does.</summary>
@@ -268,6 +263,12 @@ namespace Android.App
                 });
                 return buttons;
             }
+        }
+
+        /// <summary>Title, message and button texts, as the screen listing shows them.</summary>
+        internal string Describe()
+        {
+            return string.Join(" | ", new[] { Title, Message }.Concat(Buttons.Select(b => b.Text)));
         }
 
         public virtual void SetCancelable(bool flag)
@@ -288,7 +289,7 @@ namespace Android.App
                     return;
                 Open.Add(this);
             }
-            Host.Out.WriteLine("DIALOG: " + string.Join(" | ", new[] { Title, Message }.Concat(Buttons.Select(b => b.Text))));
+            Host.Out.WriteLine("DIALOG: " + Describe());
         }
 
         public virtual void Dismiss()
@@ -307,7 +308,6 @@ namespace Android.App
         }
     }
 
-    [AttributeUsage(AttributeTargets.Class)]
     public sealed class ActivityAttribute : Attribute
     {
         public string Label { get; set; }
@@ -317,14 +317,12 @@ namespace Android.App
         public ConfigChanges ConfigurationChanges { get; set; }
     }
 
-    [AttributeUsage(AttributeTargets.Class)]
     public sealed class ServiceAttribute : Attribute
     {
         public bool Exported { get; set; }
         public string Permission { get; set; }
     }
 
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class IntentFilterAttribute : Attribute
     {
         public IntentFilterAttribute(string[] actions)
@@ -367,35 +365,23 @@ namespace Android.App
     /// the same pending intent replaces the old one.</summary>
     public class AlarmManager : Java.Lang.Object
     {
-        private static readonly Dictionary<string, Timer> alarms = new Dictionary<string, Timer>();
+        private static readonly Dictionary<string, object> alarms = new Dictionary<string, object>();
 
         public virtual void SetExact(AlarmType type, long triggerAtMillis, PendingIntent operation)
         {
-            long delay = Math.Max(0, triggerAtMillis - DateTimeOffset.Now.ToUnixTimeMilliseconds());
-            Timer timer = null;
-            timer = new Timer(_ =>
+            var alarm = new object();
+            lock (alarms)
+                alarms[operation.Key] = alarm;
+            Host.PostDelayed(() =>
             {
                 lock (alarms)
                 {
-                    if (!alarms.TryGetValue(operation.Key, out var current) || current != timer)
+                    if (!alarms.TryGetValue(operation.Key, out var current) || current != alarm)
                         return;
                     alarms.Remove(operation.Key);
                 }
-                lock (Host.Timers)
-                    Host.Timers.Remove(timer);
-                timer.Dispose();
-                if (!Host.Stopped)
-                    operation.Context.SendBroadcast(operation.Intent);
-            });
-            lock (alarms)
-            {
-                if (alarms.TryGetValue(operation.Key, out var old))
-                    old.Dispose();
-                alarms[operation.Key] = timer;
-            }
-            lock (Host.Timers)
-                Host.Timers.Add(timer);
-            timer.Change(Math.Min(delay, int.MaxValue - 1), Timeout.Infinite);
+                operation.Context.SendBroadcast(operation.Intent);
+            }, triggerAtMillis - DateTimeOffset.Now.ToUnixTimeMilliseconds());
         }
     }
 

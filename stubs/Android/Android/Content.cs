@@ -20,7 +20,6 @@ namespace Android.Content
         public const string NotificationService = "notification";
 
         internal static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter)> Registered = new List<(BroadcastReceiver, IntentFilter)>();
-        private static readonly Dictionary<string, Java.Lang.Object> services = new Dictionary<string, Java.Lang.Object>();
 
         public virtual ContentResolver ContentResolver
         {
@@ -44,26 +43,18 @@ namespace Android.Content
 
         public virtual string PackageName
         {
-            get { return PackageManager.Manifest?.Attribute("package")?.Value ?? "com.example.app"; }
+            get { return (string)PackageManager.Manifest.Attribute("package"); }
         }
 
         public virtual Java.Lang.Object GetSystemService(string name)
         {
-            lock (services)
+            switch (name)
             {
-                if (!services.TryGetValue(name, out var service))
-                {
-                    switch (name)
-                    {
-                        case AlarmService: service = new AlarmManager(); break;
-                        case NotificationService: service = new NotificationManager(); break;
-                        case ConnectivityService: service = new Android.Net.ConnectivityManager(); break;
-                        case InputMethodService: service = new Android.Views.InputMethods.InputMethodManager(); break;
-                        default: return null;
-                    }
-                    services[name] = service;
-                }
-                return service;
+                case AlarmService: return new AlarmManager();
+                case NotificationService: return new NotificationManager();
+                case ConnectivityService: return new Android.Net.ConnectivityManager();
+                case InputMethodService: return new Android.Views.InputMethods.InputMethodManager();
+                default: return null;
             }
         }
 
@@ -101,9 +92,8 @@ namespace Android.Content
                 lock (Registered)
                     targets.AddRange(Registered.Where(r => r.Filter.Action == intent.Action).Select(r => r.Receiver));
             }
-            var context = this;
             foreach (var receiver in targets)
-                Host.Post(() => receiver.OnReceive(context, intent));
+                Host.Post(() => receiver.OnReceive(this, intent));
         }
 
         public virtual void StartActivity(Intent intent)
@@ -217,14 +207,9 @@ namespace Android.Content
 
     public abstract class BroadcastReceiver : Java.Lang.Object
     {
-        protected BroadcastReceiver()
-        {
-        }
-
         public abstract void OnReceive(Context context, Intent intent);
     }
 
-    [AttributeUsage(AttributeTargets.Class)]
     public sealed class BroadcastReceiverAttribute : Attribute
     {
         public bool Enabled { get; set; }
@@ -246,12 +231,6 @@ namespace Android.Content
 
     public class DialogClickEventArgs : EventArgs
     {
-        internal DialogClickEventArgs(int which)
-        {
-            Which = which;
-        }
-
-        internal int Which { get; }
     }
 }
 
@@ -273,8 +252,6 @@ namespace Android.Content.PM
 
     public enum Permission
     {
-        Denied = -1,
-        Granted = 0
     }
 
     [Flags]
@@ -289,25 +266,10 @@ namespace Android.Content.PM
 
     public class PackageManager : Java.Lang.Object
     {
-        private static XElement manifest;
-
-        internal PackageManager()
-        {
-        }
-
         /// <summary>Properties/AndroidManifest.xml copied beside the app.</summary>
         internal static XElement Manifest
         {
-            get
-            {
-                if (manifest == null)
-                {
-                    var dir = Path.GetDirectoryName(Host.AppAssembly.Location);
-                    var path = new[] { Path.Combine(dir, "Properties", "AndroidManifest.xml"), Path.Combine(dir, "AndroidManifest.xml") }.FirstOrDefault(File.Exists);
-                    manifest = path != null ? XDocument.Load(path).Root : new XElement("manifest");
-                }
-                return manifest;
-            }
+            get { return XDocument.Load(Path.Combine(Path.GetDirectoryName(Host.AppAssembly.Location), "Properties", "AndroidManifest.xml")).Root; }
         }
 
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
@@ -321,10 +283,6 @@ namespace Android.Content.Res
 {
     public class Resources : Java.Lang.Object
     {
-        internal Resources()
-        {
-        }
-
         public virtual string GetString(int id)
         {
             return AndroidStub.Res.String(id);

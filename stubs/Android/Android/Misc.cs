@@ -2,10 +2,8 @@
 // Android.Net, Android.Provider, Android.Runtime, Android.Text, Android.Util, Android.Manifest,
 // Android.Resource and the global GeneratedEnumAttribute.
 using System;
-using Android.Content;
 using AndroidStub;
 
-[AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
 public sealed class GeneratedEnumAttribute : Attribute
 {
 }
@@ -52,7 +50,7 @@ namespace Android.Animation
 
         public static ValueAnimator OfFloat(params float[] values)
         {
-            return new ValueAnimator { values = values, AnimatedValue = values.Length > 0 ? new Java.Lang.Object(values[0]) : null };
+            return new ValueAnimator { values = values, AnimatedValue = new Java.Lang.Object(values[0]) };
         }
 
         public virtual Java.Lang.Object AnimatedValue { get; private set; }
@@ -75,8 +73,7 @@ namespace Android.Animation
         {
             Host.Post(() =>
             {
-                if (values.Length > 0)
-                    AnimatedValue = new Java.Lang.Object(values[values.Length - 1]);
+                AnimatedValue = new Java.Lang.Object(values[values.Length - 1]);
                 listener?.OnAnimationUpdate(this);
             });
         }
@@ -154,22 +151,10 @@ namespace Android.Net
         }
     }
 
-    public abstract class Uri : Java.Lang.Object
+    /// <summary>A file's URI, as FileProvider gives it.</summary>
+    public class Uri : Java.Lang.Object
     {
         internal string Path;
-    }
-
-    internal class FileUri : Uri
-    {
-        public FileUri(string path)
-        {
-            Path = path;
-        }
-
-        public override string ToString()
-        {
-            return "file://" + Path;
-        }
     }
 }
 
@@ -189,7 +174,6 @@ namespace Android.Runtime
 {
     public enum JniHandleOwnership
     {
-        DoNotTransfer = 0
     }
 
     public static class ResourceIdManager
@@ -200,7 +184,6 @@ namespace Android.Runtime
     }
 
     /// <summary>Names the app's Resource class; the host finds the app by it.</summary>
-    [AttributeUsage(AttributeTargets.Assembly)]
     public sealed class ResourceDesignerAttribute : Attribute
     {
         public ResourceDesignerAttribute(string fullName)
@@ -246,6 +229,6 @@ namespace Android.Util
 
     public class DisplayMetrics : Java.Lang.Object
     {
-        public float Density { get; internal set; } = 2.0f;
+        public float Density { get; } = 2.0f;
     }
 }

@@ -8,7 +8,6 @@ using Android.Animation;
 using Android.Content;
 using Android.Graphics.Drawables;
 using Android.OS;
-using Android.Views.Animations;
 using AndroidStub;
 
 namespace Android.Views
@@ -18,7 +17,6 @@ namespace Android.Views
     public enum ViewStates
     {
         Visible = 0,
-        Invisible = 4,
         Gone = 8
     }
 
@@ -40,10 +38,6 @@ namespace Android.Views
         }
 
         public View(Context context, Android.Util.IAttributeSet attrs) : this(context)
-        {
-        }
-
-        protected View(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer)
         {
         }
 
@@ -164,18 +158,6 @@ namespace Android.Views
                 child.Walk(action);
         }
 
-        /// <summary>Visible texts below this view (buttons' texts only when asked).</summary>
-        internal IEnumerable<string> Texts(bool buttons)
-        {
-            var texts = new List<string>();
-            Walk(v =>
-            {
-                if (v is Android.Widget.TextView t && !string.IsNullOrEmpty(t.Text) && (buttons || !(v is Android.Widget.Button)))
-                    texts.Add(t.Text);
-            });
-            return texts;
-        }
-
         internal bool IsShown
         {
             get
@@ -214,10 +196,6 @@ namespace Android.Views
         }
 
         public ViewGroup(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        protected ViewGroup(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
 
@@ -303,8 +281,12 @@ namespace Android.Views
     /// <summary>Builds views from the app's Resources/layout XML: views by tag name, ids by name.</summary>
     public class LayoutInflater : Java.Lang.Object
     {
-        private static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
-        private static List<Type> viewTypes;
+        /// <summary>The view classes a tag can name (Android's, the support libraries' and the app's), by simple name.</summary>
+        private static readonly Lazy<Dictionary<string, Type>> viewTypes = new Lazy<Dictionary<string, Type>>(() =>
+            new[] { typeof(View).Assembly, Host.AppAssembly }
+                .SelectMany(a => a.GetTypes())
+                .Where(t => typeof(View).IsAssignableFrom(t) && !t.IsAbstract && !t.IsNested)
+                .ToDictionary(t => t.Name));
         private readonly Context context;
 
         internal LayoutInflater(Context context)
@@ -324,13 +306,7 @@ namespace Android.Views
 
         public virtual View Inflate(int resource, ViewGroup root, bool attachToRoot)
         {
-            var xml = Res.Xml(resource);
-            if (xml.Name.LocalName == "merge")
-            {
-                BuildChildren(xml, root);
-                return root;
-            }
-            var view = Build(xml);
+            var view = Build(Res.Xml(resource));
             if (attachToRoot && root != null)
             {
                 root.AddView(view);
@@ -339,42 +315,17 @@ namespace Android.Views
             return view;
         }
 
-        private void BuildChildren(XElement xml, ViewGroup parent)
-        {
-            foreach (var e in xml.Elements())
-            {
-                if (e.Name.LocalName == "merge" || e.Name.LocalName == "requestFocus")
-                    continue;
-                if (e.Name.LocalName == "include")
-                {
-                    var layout = Res.Ref(Res.Attr(e, "layout"));
-                    var included = Res.Xml(layout);
-                    if (included.Name.LocalName == "merge")
-                    {
-                        BuildChildren(included, parent);
-                        continue;
-                    }
-                    var view = Build(included);
-                    Apply(view, e);
-                    parent.AddView(view);
-                    continue;
-                }
-                parent.AddView(Build(e));
-            }
-        }
-
         private View Build(XElement e)
         {
-            var tag = e.Name.LocalName == "view" ? Res.Attr(e, "class") : e.Name.LocalName;
-            var type = Resolve(tag, e.HasElements);
-            var attrs = new XmlAttrs { Element = e };
-            var ctor = type.GetConstructor(new[] { typeof(Context), typeof(Android.Util.IAttributeSet) });
-            var view = ctor != null
-                ? (View)ctor.Invoke(new object[] { context, attrs })
-                : (View)Activator.CreateInstance(type, context);
+            var tag = e.Name.LocalName;
+            var type = viewTypes.Value[tag.Substring(tag.LastIndexOf('.') + 1)];
+            var view = (View)Activator.CreateInstance(type, context, new XmlAttrs { Element = e });
             Apply(view, e);
             if (view is ViewGroup group)
-                BuildChildren(e, group);
+            {
+                foreach (var child in e.Elements())
+                    group.AddView(Build(child));
+            }
             return view;
         }
 
@@ -384,65 +335,24 @@ namespace Android.Views
             string a;
             if ((a = Res.Attr(e, "id")) != null)
                 view.Id = Res.Id(a);
-            if ((a = Res.Attr(e, "visibility")) != null)
-                view.Visibility = a == "gone" ? ViewStates.Gone : a == "invisible" ? ViewStates.Invisible : ViewStates.Visible;
-            if (Res.Attr(e, "enabled") == "false")
-                view.Enabled = false;
-            if ((a = Res.Attr(e, "tag")) != null)
-                view.Tag = Res.Text(a);
-            if ((a = Res.Attr(e, "layout_gravity")) != null)
-                view.LayoutGravity = a;
+            if (Res.Attr(e, "visibility") == "gone")
+                view.Visibility = ViewStates.Gone;
+            view.LayoutGravity = Res.Attr(e, "layout_gravity");
             if ((a = Res.Attr(e, "background")) != null)
-                view.Background = new ColorDrawable(Android.Graphics.Color.ParseColor(a.StartsWith("#") ? a : "#000000"));
-            if ((a = Res.Attr(e, "src") ?? Res.Attr(e, "srcCompat")) != null)
+                view.Background = new ColorDrawable(Android.Graphics.Color.ParseColor(a));
+            if ((a = Res.Attr(e, "src")) != null)
                 view.ImageRes = Res.Ref(a);
             if (view is Android.Widget.TextView text)
             {
                 if ((a = Res.Attr(e, "text")) != null)
-                    text.SetText(Res.Text(a));
-                text.Hint = Res.Text(Res.Attr(e, "hint"));
-                if ((Res.Attr(e, "inputType") ?? "").Contains("Password") || Res.Attr(e, "password") == "true")
+                    text.SetText(a);
+                text.Hint = Res.Attr(e, "hint");
+                if (Res.Attr(e, "inputType") == "textPassword")
                     text.InputType = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextVariationPassword;
             }
-            if (view is Android.Widget.CompoundButton button && Res.Attr(e, "checked") == "true")
-                button.Checked = true;
-            if (view is Android.Support.V7.Widget.Toolbar toolbar && (a = Res.Attr(e, "title")) != null)
-                toolbar.Title = Res.Text(a);
         }
 
-        private static Type Resolve(string tag, bool hasChildren)
-        {
-            lock (types)
-            {
-                if (types.TryGetValue(tag, out var known))
-                    return known;
-                if (viewTypes == null)
-                {
-                    viewTypes = new[] { typeof(View).Assembly, Host.AppAssembly }
-                        .SelectMany(a => a.GetTypes())
-                        .Where(t => typeof(View).IsAssignableFrom(t) && !t.IsAbstract && !t.IsNested)
-                        .ToList();
-                }
-                var simple = tag.Substring(tag.LastIndexOf('.') + 1);
-                var type = viewTypes.FirstOrDefault(t => t.FullName.Equals(tag, StringComparison.OrdinalIgnoreCase))
-                    ?? viewTypes.FirstOrDefault(t => !tag.Contains('.') && (t.Namespace == "Android.Widget" || t.Namespace == "Android.Views") && t.Name == simple)
-                    ?? viewTypes.FirstOrDefault(t => t.Name == simple);
-                if (type == null)
-                {
-                    // Views the app never looks up by type (cards, scroll views...) stand in as the nearest plain view.
-                    type = simple.EndsWith("EditText") ? typeof(Android.Widget.EditText)
-                        : simple.EndsWith("Button") ? typeof(Android.Widget.Button)
-                        : simple.EndsWith("TextView") ? typeof(Android.Widget.TextView)
-                        : simple.EndsWith("ImageView") ? typeof(Android.Widget.ImageView)
-                        : hasChildren || simple.EndsWith("Layout") || simple.EndsWith("View") ? typeof(Android.Widget.FrameLayout)
-                        : typeof(View);
-                }
-                types[tag] = type;
-                return type;
-            }
-        }
-
-        internal class XmlAttrs : Java.Lang.Object, Android.Util.IAttributeSet
+        internal class XmlAttrs : Android.Util.IAttributeSet
         {
             public XElement Element;
         }
@@ -484,7 +394,6 @@ namespace Android.Views
     {
         public int ItemId { get; set; }
         public string Title;
-        public bool Visible = true;
         public IMenuItemOnMenuItemClickListener Listener;
 
         public IMenuItem SetOnMenuItemClickListener(IMenuItemOnMenuItemClickListener menuItemClickListener)
@@ -496,22 +405,10 @@ namespace Android.Views
 
     public class MenuInflater : Java.Lang.Object
     {
-        internal MenuInflater()
-        {
-        }
-
         public virtual void Inflate(int menuRes, IMenu menu)
         {
-            var items = ((Menu)menu).Items;
-            foreach (var e in Res.Xml(menuRes).Descendants().Where(d => d.Name.LocalName == "item"))
-            {
-                items.Add(new MenuItem
-                {
-                    ItemId = Res.Attr(e, "id") != null ? Res.Id(Res.Attr(e, "id")) : 0,
-                    Title = Res.Text(Res.Attr(e, "title")),
-                    Visible = Res.Attr(e, "visible") != "false"
-                });
-            }
+            foreach (var e in Res.Xml(menuRes).Elements())
+                ((Menu)menu).Items.Add(new MenuItem { ItemId = Res.Id(Res.Attr(e, "id")), Title = Res.Attr(e, "title") });
         }
     }
 
@@ -525,9 +422,9 @@ namespace Android.Views
 
     public sealed class MotionEvent : Java.Lang.Object
     {
-        public MotionEventActions Action { get; internal set; }
-        public float RawX { get; internal set; }
-        public float RawY { get; internal set; }
+        public MotionEventActions Action { get; }
+        public float RawX { get; }
+        public float RawY { get; }
     }
 
     public sealed class VelocityTracker : Java.Lang.Object
@@ -578,7 +475,7 @@ namespace Android.Views
     {
         private readonly View view;
         private float? translationY;
-        private Java.Lang.IRunnable startAction;
+        private Java.Lang.Runnable startAction;
         private ValueAnimator.IAnimatorUpdateListener listener;
 
         internal ViewPropertyAnimator(View view)
@@ -618,7 +515,7 @@ namespace Android.Views
             return this;
         }
 
-        public ViewPropertyAnimator WithStartAction(Java.Lang.IRunnable runnable)
+        public ViewPropertyAnimator WithStartAction(Java.Lang.Runnable runnable)
         {
             startAction = runnable;
             return this;
@@ -641,10 +538,6 @@ namespace Android.Views.Animations
 {
     public class Animation : Java.Lang.Object
     {
-        internal Animation()
-        {
-        }
-
         public virtual bool FillAfter { get; set; }
 
         public event EventHandler<AnimationEndEventArgs> AnimationEnd;

@@ -95,10 +95,6 @@ namespace Android.Widget
 
     public class EditText : TextView
     {
-        public EditText(Context context) : base(context)
-        {
-        }
-
         public EditText(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -137,10 +133,7 @@ namespace Android.Widget
 
         internal override bool PerformClick()
         {
-            if (this is RadioButton)
-                Checked = true;
-            else
-                Checked = !Checked;
+            Checked = this is RadioButton || !Checked;
             base.PerformClick();
             return true;
         }
@@ -213,10 +206,6 @@ namespace Android.Widget
 
     public class ProgressBar : View
     {
-        public ProgressBar(Context context) : base(context)
-        {
-        }
-
         public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -240,17 +229,13 @@ namespace Android.Widget
         {
         }
 
-        protected FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        protected FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(null)
         {
         }
     }
 
     public class LinearLayout : ViewGroup
     {
-        public LinearLayout(Context context) : base(context)
-        {
-        }
-
         public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -258,10 +243,6 @@ namespace Android.Widget
 
     public class RelativeLayout : ViewGroup
     {
-        public RelativeLayout(Context context) : base(context)
-        {
-        }
-
         public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -269,10 +250,6 @@ namespace Android.Widget
 
     public class RadioGroup : LinearLayout
     {
-        public RadioGroup(Context context) : base(context)
-        {
-        }
-
         public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -341,16 +318,7 @@ namespace Android.Widget
 
     public abstract class BaseAdapter<T> : BaseAdapter
     {
-        protected BaseAdapter()
-        {
-        }
-
         public abstract T this[int position] { get; }
-
-        internal override object ItemAt(int position)
-        {
-            return this[position];
-        }
     }
 
     public class ArrayAdapter<T> : BaseAdapter
@@ -396,10 +364,6 @@ namespace Android.Widget
         public const int InvalidPosition = -1;
         internal BaseAdapter Source;
 
-        public AdapterView(Context context) : base(context)
-        {
-        }
-
         public AdapterView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -415,8 +379,7 @@ namespace Android.Widget
             {
                 if (Source == null || Selection < 0 || Selection >= Source.Count)
                     return null;
-                var item = Source.ItemAt(Selection);
-                return item as Java.Lang.Object ?? new Java.Lang.Object(item);
+                return new Java.Lang.Object(Source.ItemAt(Selection));
             }
         }
 
@@ -430,9 +393,9 @@ namespace Android.Widget
             ItemClick?.Invoke(this, new ItemClickEventArgs(position));
         }
 
-        internal void RaiseItemSelected(int position)
+        internal void RaiseItemSelected()
         {
-            ItemSelected?.Invoke(this, new ItemSelectedEventArgs(position));
+            ItemSelected?.Invoke(this, new ItemSelectedEventArgs());
         }
 
         public class ItemClickEventArgs : EventArgs
@@ -447,18 +410,11 @@ namespace Android.Widget
 
         public class ItemSelectedEventArgs : EventArgs
         {
-            internal ItemSelectedEventArgs(int position)
-            {
-                Position = position;
-            }
-
-            public int Position { get; }
         }
     }
 
     public enum ScrollState
     {
-        Idle = 0
     }
 
     /// <summary>Makes a view for every item the adapter has; eight rows fit on the screen.</summary>
@@ -468,10 +424,6 @@ namespace Android.Widget
         private IOnScrollListener scrollListener;
         private bool pending;
         internal readonly List<View> Footers = new List<View>();
-
-        public AbsListView(Context context) : base(context)
-        {
-        }
 
         public AbsListView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
@@ -514,13 +466,6 @@ namespace Android.Widget
             scrollListener = listener;
         }
 
-        internal void SetSource(BaseAdapter adapter)
-        {
-            Source = adapter;
-            adapter.Changed += Refill;
-            Refill();
-        }
-
         /// <summary>Asks the adapter for the item views at the next layout pass.</summary>
         internal void Refill()
         {
@@ -553,17 +498,18 @@ namespace Android.Widget
 
     public class ListView : AbsListView
     {
-        public ListView(Context context) : base(context)
-        {
-        }
-
         public ListView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
 
         public virtual IListAdapter Adapter
         {
-            set { SetSource((BaseAdapter)value); }
+            set
+            {
+                Source = (BaseAdapter)value;
+                Source.Changed += Refill;
+                Refill();
+            }
         }
 
         public virtual void AddFooterView(View v)
@@ -584,10 +530,6 @@ namespace Android.Widget
     {
         private int notified = InvalidPosition;
 
-        public AbsSpinner(Context context) : base(context)
-        {
-        }
-
         public AbsSpinner(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -598,7 +540,7 @@ namespace Android.Widget
             {
                 Source = (BaseAdapter)value;
                 notified = InvalidPosition;
-                SetSelection(Source != null && Source.Count > 0 ? 0 : InvalidPosition);
+                SetSelection(Source.Count > 0 ? 0 : InvalidPosition);
             }
         }
 
@@ -610,7 +552,7 @@ namespace Android.Widget
                 if (Selection != notified && Selection >= 0)
                 {
                     notified = Selection;
-                    RaiseItemSelected(Selection);
+                    RaiseItemSelected();
                 }
             });
         }
@@ -624,10 +566,6 @@ namespace Android.Widget
 
     public class Spinner : AbsSpinner
     {
-        public Spinner(Context context) : base(context)
-        {
-        }
-
         public Spinner(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -635,7 +573,6 @@ namespace Android.Widget
 
     public enum ToastLength
     {
-        Short = 0,
         Long = 1
     }
 

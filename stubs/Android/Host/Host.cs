@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Loader;
 using System.Threading;
+using System.Threading.Tasks;
 using Android.App;
 
 namespace AndroidStub
@@ -18,9 +19,7 @@ namespace AndroidStub
         private static Thread main;
         private static bool busy;
         private static bool stopped;
-        private static int generation;
         private static Assembly appAssembly;
-        internal static readonly List<Timer> Timers = new List<Timer>();
 
         public static TextWriter Out { get; set; } = Console.Out;
 
@@ -77,26 +76,15 @@ namespace AndroidStub
             throw new InvalidOperationException("no assembly with [ResourceDesigner(IsApplication = true)]");
         }
 
-        /// <summary>Starts the main thread (once).</summary>
+        /// <summary>Starts the main thread (each device's platform runs once, in its own load context).</summary>
         public static void Start()
         {
-            lock (gate)
-            {
-                if (main != null)
-                    return;
-                stopped = false;
-                AppDomain.CurrentDomain.UnhandledException -= OnUnhandled;
-                AppDomain.CurrentDomain.UnhandledException += OnUnhandled;
-                main = new Thread(Loop) { IsBackground = true, Name = "main" };
-                main.Start(++generation);
-            }
+            AppDomain.CurrentDomain.UnhandledException += (sender, e) => Crash((Exception)e.ExceptionObject);
+            main = new Thread(Loop) { IsBackground = true, Name = "main" };
+            main.Start();
         }
 
-        private static void OnUnhandled(object sender, UnhandledExceptionEventArgs e)
-        {
-            Crash((Exception)e.ExceptionObject);
-        }
-
+        /// <summary>Ends the main thread; later posts and delayed posts are dropped.</summary>
         public static void Stop()
         {
             lock (gate)
@@ -105,21 +93,7 @@ namespace AndroidStub
                 queue.Clear();
                 Monitor.PulseAll(gate);
             }
-            lock (Timers)
-            {
-                foreach (var t in Timers)
-                    t.Dispose();
-                Timers.Clear();
-            }
-            main?.Join(2000);
-            main = null;
-            lock (Activities)
-                Activities.Clear();
-            Android.App.Dialog.Open.Clear();
-            Maps.Reset();
-            DatePickers.Open = null;
-            Android.Content.Context.Registered.Clear();
-            AtHome = false;
+            main.Join(2000);
         }
 
         internal static bool Stopped
@@ -127,7 +101,7 @@ namespace AndroidStub
             get { return stopped; }
         }
 
-        private static void Loop(object started)
+        private static void Loop()
         {
             SynchronizationContext.SetSynchronizationContext(new MainContext());
             while (true)
@@ -139,7 +113,7 @@ namespace AndroidStub
                     Monitor.PulseAll(gate);
                     while (queue.Count == 0 && !stopped)
                         Monitor.Wait(gate);
-                    if (stopped || (int)started != generation)
+                    if (stopped)
                         return;
                     next = queue.Dequeue();
                     busy = true;
@@ -183,17 +157,7 @@ namespace AndroidStub
                 Post(action);
                 return;
             }
-            Timer timer = null;
-            timer = new Timer(_ =>
-            {
-                lock (Timers)
-                    Timers.Remove(timer);
-                timer.Dispose();
-                Post(action);
-            });
-            lock (Timers)
-                Timers.Add(timer);
-            timer.Change(delayMillis, Timeout.Infinite);
+            Task.Delay(TimeSpan.FromMilliseconds(delayMillis)).ContinueWith(_ => Post(action), TaskScheduler.Default);
         }
 
         public static void Invoke(Action action)

@@ -14,54 +14,35 @@ namespace AndroidStub
         public static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
         private static Dictionary<string, Dictionary<string, int>> byName;
         private static Dictionary<int, (string Kind, string Name)> byValue;
-        private static Dictionary<string, string> strings;
-        private static Dictionary<string, string> colors;
         private static readonly Dictionary<string, XElement> files = new Dictionary<string, XElement>();
-        private static int nextId = 0x7F500000;
 
         private static void Load()
         {
             if (byName != null)
                 return;
-            var names = new Dictionary<string, Dictionary<string, int>>(StringComparer.OrdinalIgnoreCase);
+            var names = new Dictionary<string, Dictionary<string, int>>();
             var values = new Dictionary<int, (string, string)>();
-            var attr = Host.AppAssembly.GetCustomAttribute<Android.Runtime.ResourceDesignerAttribute>();
-            var app = Host.AppAssembly.GetType(attr.FullName);
-            foreach (var root in new[] { typeof(Android.Resource), app })
+            var app = Host.AppAssembly.GetType(Host.AppAssembly.GetCustomAttribute<Android.Runtime.ResourceDesignerAttribute>().FullName);
+            foreach (var nested in app.GetNestedTypes())
             {
-                foreach (var nested in root?.GetNestedTypes() ?? new Type[0])
+                var kind = nested.Name.ToLowerInvariant();
+                var map = names[kind] = new Dictionary<string, int>();
+                foreach (var f in nested.GetFields().Where(f => f.FieldType == typeof(int)))
                 {
-                    var kind = nested.Name;
-                    if (!names.TryGetValue(kind, out var map))
-                        names[kind] = map = new Dictionary<string, int>();
-                    foreach (var f in nested.GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => f.FieldType == typeof(int)))
-                    {
-                        int v = (int)f.GetValue(null);
-                        map[root == app ? f.Name : "android:" + f.Name] = v;
-                        values[v] = (kind, f.Name);
-                    }
+                    int v = (int)f.GetValue(null);
+                    map[f.Name] = v;
+                    values[v] = (kind, f.Name);
                 }
             }
             byValue = values;
             byName = names;
         }
 
-        /// <summary>The id for a name written in XML (@+id/x, @id/x, @android:id/x); new names get a fresh id.</summary>
+        /// <summary>The id for @+id/x or @id/x; -1 (no view's) for an unknown name.</summary>
         public static int Id(string reference)
         {
             Load();
-            var name = reference.Substring(reference.IndexOf('/') + 1);
-            var map = byName.TryGetValue("Id", out var m) ? m : byName["Id"] = new Dictionary<string, int>();
-            var key = reference.StartsWith("@android:") ? "android:" + name : name;
-            lock (map)
-            {
-                if (!map.TryGetValue(key, out int id))
-                {
-                    map[key] = id = nextId++;
-                    byValue[id] = ("Id", name);
-                }
-                return id;
-            }
+            return byName["id"].TryGetValue(reference.Substring(reference.IndexOf('/') + 1), out int id) ? id : -1;
         }
 
         public static string Name(int value)
@@ -70,91 +51,33 @@ namespace AndroidStub
             return byValue.TryGetValue(value, out var r) ? r.Name : null;
         }
 
-        /// <summary>Id of a reference like @layout/x or @drawable/y, 0 if unknown.</summary>
+        /// <summary>Id of a reference like @layout/x or @drawable/y.</summary>
         public static int Ref(string reference)
         {
             Load();
-            if (reference == null || !reference.StartsWith("@"))
-                return 0;
             var slash = reference.IndexOf('/');
-            var kind = reference.Substring(1, slash - 1).Replace("android:", "");
-            kind = kind == "anim" ? "Animation" : char.ToUpper(kind[0]) + kind.Substring(1);
-            var name = reference.Substring(slash + 1);
-            return byName.TryGetValue(kind, out var map) && map.TryGetValue(name, out int v) ? v : 0;
-        }
-
-        private static void LoadValues()
-        {
-            if (strings != null)
-                return;
-            var s = new Dictionary<string, string>();
-            var c = new Dictionary<string, string>();
-            var dir = Path.Combine(Host.ResourcesDir, "values");
-            if (Directory.Exists(dir))
-            {
-                foreach (var file in Directory.GetFiles(dir, "*.xml"))
-                {
-                    foreach (var e in XDocument.Load(file).Root.Elements())
-                    {
-                        var name = (string)e.Attribute("name");
-                        if (e.Name.LocalName == "string")
-                            s[name] = e.Value.Replace("\\n", "\n").Replace("\\'", "'").Replace("\\\"", "\"");
-                        else if (e.Name.LocalName == "color")
-                            c[name] = e.Value.Trim();
-                    }
-                }
-            }
-            colors = c;
-            strings = s;
+            return byName[reference.Substring(1, slash - 1)][reference.Substring(slash + 1)];
         }
 
         public static string String(int id)
         {
-            LoadValues();
             var name = Name(id);
-            return name != null && strings.TryGetValue(name, out var v) ? v : null;
+            var file = XDocument.Load(Path.Combine(Host.ResourcesDir, "values", "strings.xml"));
+            return file.Root.Elements().First(e => (string)e.Attribute("name") == name).Value;
         }
 
-        /// <summary>A literal, or the value of @string/name.</summary>
-        public static string Text(string value)
-        {
-            if (value == null || !value.StartsWith("@string/"))
-                return value;
-            LoadValues();
-            return strings.TryGetValue(value.Substring(8), out var v) ? v : value;
-        }
-
-        public static int Color(int id)
-        {
-            LoadValues();
-            var name = Name(id);
-            var value = name != null && colors.TryGetValue(name, out var v) ? v : "#000000";
-            while (value.StartsWith("@color/"))
-                value = colors.TryGetValue(value.Substring(7), out v) ? v : "#000000";
-            var argb = Convert.ToUInt32(value.TrimStart('#'), 16);
-            return (int)(value.Length <= 7 ? argb | 0xFF000000 : argb);
-        }
-
-        /// <summary>Path of the file for a resource id in Resources/&lt;kind&gt;*/ (any extension), or null.</summary>
+        /// <summary>Path of the file for a resource id in Resources/&lt;kind&gt;/ (any extension).</summary>
         public static string FilePath(int id)
         {
             Load();
-            if (!byValue.TryGetValue(id, out var r))
-                return null;
-            var kind = r.Kind == "Animation" ? "anim" : r.Kind.ToLowerInvariant();
-            if (!Directory.Exists(Host.ResourcesDir))
-                return null;
-            return Directory.GetDirectories(Host.ResourcesDir)
-                .Where(d => Path.GetFileName(d).Split('-')[0].Equals(kind, StringComparison.OrdinalIgnoreCase))
-                .SelectMany(d => Directory.GetFiles(d))
-                .FirstOrDefault(f => Path.GetFileNameWithoutExtension(f).Equals(r.Name, StringComparison.OrdinalIgnoreCase));
+            var r = byValue[id];
+            return Directory.GetFiles(Path.Combine(Host.ResourcesDir, r.Kind))
+                .First(f => Path.GetFileNameWithoutExtension(f).Equals(r.Name, StringComparison.OrdinalIgnoreCase));
         }
 
         public static XElement Xml(int id)
         {
             var path = FilePath(id);
-            if (path == null)
-                throw new InvalidOperationException("Resource ID #0x" + id.ToString("x"));
             lock (files)
             {
                 if (!files.TryGetValue(path, out var root))
@@ -165,7 +88,7 @@ namespace AndroidStub
 
         public static string Attr(XElement e, string name)
         {
-            return (string)e.Attribute(AndroidNs + name) ?? (string)e.Attributes().FirstOrDefault(a => a.Name.LocalName == name);
+            return (string)e.Attributes().FirstOrDefault(a => a.Name.LocalName == name);
         }
     }
 }

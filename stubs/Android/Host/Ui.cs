@@ -68,7 +68,7 @@ namespace AndroidStub
                     Write(sb, top.Content, 1, null);
                 foreach (var d in Dialogs(top))
                 {
-                    sb.AppendLine("dialog " + string.Join(" | ", new[] { d.Title, d.Message }.Concat(d.Buttons.Select(b => b.Text))));
+                    sb.AppendLine("dialog " + d.Describe());
                     if (d.ContentView != null)
                         Write(sb, d.ContentView, 1, null);
                 }
@@ -83,7 +83,7 @@ namespace AndroidStub
         {
             if (v.Visibility != ViewStates.Visible)
                 return;
-            var name = v.Id != 0 ? Res.Name(v.Id) : null;
+            var name = Res.Name(v.Id);
             var text = v.Describe();
             if (label != null || name != null || text.Length > 0)
             {
@@ -105,7 +105,7 @@ namespace AndroidStub
 
         private static void WriteMenu(StringBuilder sb, Menu menu, int depth)
         {
-            foreach (var item in menu.Items.Where(i => i.Visible))
+            foreach (var item in menu.Items)
                 sb.Append(' ', depth * 2).AppendLine((Res.Name(item.ItemId) ?? "-") + " MenuItem \"" + item.Title + "\"");
         }
 
@@ -250,7 +250,7 @@ namespace AndroidStub
             {
                 var top = Host.Top ?? throw new InvalidOperationException("no activity on screen");
                 var item = (MenuItem)top.OptionsMenu.FindItem(Res.Id("@id/" + name));
-                if (item == null || !item.Visible)
+                if (item == null)
                     throw new InvalidOperationException("no menu item " + name);
                 if (item.Listener == null || !item.Listener.OnMenuItemClick(item))
                     top.OnOptionsItemSelected(item);

@@ -7,11 +7,6 @@ namespace Java.Lang
     {
     }
 
-    public interface IRunnable
-    {
-        void Run();
-    }
-
     /// <summary>Root of every bound type; wraps a .NET value when converted from int or string.</summary>
     public class Object : IDisposable
     {
@@ -69,7 +64,7 @@ namespace Java.Lang
         }
     }
 
-    public class Runnable : Object, IRunnable
+    public class Runnable : Object
     {
         private readonly Action action;
 

@@ -19,21 +19,12 @@ namespace Android.Support.V4.App
     public class Fragment : Java.Lang.Object
     {
         internal FragmentActivity Owner;
-        internal View RootView;
+        internal View View;
         internal bool Hidden;
-
-        public Fragment()
-        {
-        }
 
         public FragmentActivity Activity
         {
             get { return Owner; }
-        }
-
-        internal View View
-        {
-            get { return RootView; }
         }
 
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -55,10 +46,6 @@ namespace Android.Support.V4.App
         }
     }
 
-    public class DialogFragment : Fragment
-    {
-    }
-
     public class FragmentActivity : Android.App.Activity
     {
         private FragmentManager manager;
@@ -71,13 +58,13 @@ namespace Android.Support.V4.App
         internal override void PerformResume()
         {
             base.PerformResume();
-            foreach (var f in SupportFragmentManager.Added.Where(f => f.RootView != null).ToList())
+            foreach (var f in SupportFragmentManager.Added.Where(f => f.View != null).ToList())
                 f.OnResume();
         }
 
         internal override void PerformPause()
         {
-            foreach (var f in SupportFragmentManager.Added.Where(f => f.RootView != null).ToList())
+            foreach (var f in SupportFragmentManager.Added.Where(f => f.View != null).ToList())
                 f.OnPause();
             base.PerformPause();
         }
@@ -87,10 +74,6 @@ namespace Android.Support.V4.App
     {
         internal FragmentActivity Activity;
         internal readonly List<Fragment> Added = new List<Fragment>();
-
-        internal FragmentManager()
-        {
-        }
 
         public FragmentTransaction BeginTransaction()
         {
@@ -103,13 +86,13 @@ namespace Android.Support.V4.App
             fragment.Owner = Activity;
             if (!Added.Contains(fragment))
                 Added.Add(fragment);
-            if (fragment.RootView == null)
-                fragment.RootView = fragment.OnCreateView(Activity.LayoutInflater, container, null);
-            if (fragment.RootView != null)
+            if (fragment.View == null)
+                fragment.View = fragment.OnCreateView(Activity.LayoutInflater, container, null);
+            if (fragment.View != null)
             {
                 if (fragment.Hidden)
-                    fragment.RootView.Visibility = ViewStates.Gone;
-                container?.AddView(fragment.RootView);
+                    fragment.View.Visibility = ViewStates.Gone;
+                container?.AddView(fragment.View);
             }
             if (Activity.Resumed)
                 fragment.OnResume();
@@ -154,8 +137,8 @@ namespace Android.Support.V4.App
         private static void SetHidden(Fragment fragment, bool hidden)
         {
             fragment.Hidden = hidden;
-            if (fragment.RootView != null)
-                fragment.RootView.Visibility = hidden ? ViewStates.Gone : ViewStates.Visible;
+            if (fragment.View != null)
+                fragment.View.Visibility = hidden ? ViewStates.Gone : ViewStates.Visible;
         }
 
         public FragmentTransaction AddToBackStack(string name)
@@ -168,17 +151,12 @@ namespace Android.Support.V4.App
             var run = ops.ToList();
             Host.Post(() =>
             {
-                if (manager.Activity.IsFinishing)
+                if (manager.Activity.Finishing)
                     return;
                 foreach (var op in run)
                     op();
             });
             return 0;
-        }
-
-        public int Commit()
-        {
-            return CommitAllowingStateLoss();
         }
     }
 
@@ -198,10 +176,10 @@ namespace Android.Support.V4.App
         {
             if (!made.TryGetValue(position, out var fragment))
                 made[position] = fragment = GetItem(position);
-            if (fragment.RootView?.ParentGroup != null)
+            if (fragment.View?.ParentGroup != null)
                 return fragment;
-            if (fragment.RootView != null)
-                container.AddView(fragment.RootView);
+            if (fragment.View != null)
+                container.AddView(fragment.View);
             else
                 manager.Attach(fragment, container);
             return fragment;
@@ -209,12 +187,12 @@ namespace Android.Support.V4.App
 
         public override void DestroyItem(ViewGroup container, int position, Java.Lang.Object objectValue)
         {
-            container.RemoveView(((Fragment)objectValue).RootView);
+            container.RemoveView(((Fragment)objectValue).View);
         }
 
         public override bool IsViewFromObject(View view, Java.Lang.Object objectValue)
         {
-            return ((Fragment)objectValue).RootView == view;
+            return ((Fragment)objectValue).View == view;
         }
     }
 
@@ -223,10 +201,6 @@ namespace Android.Support.V4.App
     public abstract class JobIntentService : Android.App.Service
     {
         private static readonly Dictionary<Type, Queue<Intent>> queues = new Dictionary<Type, Queue<Intent>>();
-
-        protected JobIntentService()
-        {
-        }
 
         protected abstract void OnHandleWork(Intent intent);
 
@@ -344,17 +318,15 @@ namespace Android.Support.V4.Content
 {
     public class ContextCompat : Java.Lang.Object
     {
+        /// <summary>Colours show nowhere on this device (the app only tints notifications).</summary>
         public static int GetColor(Context context, int id)
         {
-            return Res.Color(id);
+            return 0;
         }
 
         public static Android.Graphics.Drawables.Drawable GetDrawable(Context context, int id)
         {
-            var path = Res.FilePath(id);
-            if (path != null && !path.EndsWith(".xml"))
-                return new Android.Graphics.Drawables.BitmapDrawable(Android.Graphics.BitmapFactory.DecodeFile(path, null));
-            return new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.ParseColor("#00000000"));
+            return new Android.Graphics.Drawables.BitmapDrawable(Android.Graphics.BitmapFactory.DecodeFile(Res.FilePath(id), null));
         }
     }
 
@@ -365,7 +337,7 @@ namespace Android.Support.V4.Content
             // As Android: only an authority the manifest declares has a provider.
             if (!Android.Content.PM.PackageManager.Manifest.Descendants("provider").Any(p => (string)p.Attribute(Res.AndroidNs + "authorities") == authority))
                 throw new ArgumentException("Couldn't find meta-data for provider with authority " + authority);
-            return new Android.Net.FileUri(file.Path);
+            return new Android.Net.Uri { Path = file.Path };
         }
     }
 }
@@ -374,10 +346,6 @@ namespace Android.Support.V4.View
 {
     public abstract class PagerAdapter : Java.Lang.Object
     {
-        protected PagerAdapter()
-        {
-        }
-
         public abstract int Count { get; }
 
         public abstract bool IsViewFromObject(global::Android.Views.View view, Java.Lang.Object objectValue);
@@ -387,14 +355,9 @@ namespace Android.Support.V4.View
             return null;
         }
 
-        public virtual Java.Lang.Object InstantiateItem(ViewGroup container, int position)
-        {
-            throw new NotSupportedException("InstantiateItem");
-        }
+        public abstract Java.Lang.Object InstantiateItem(ViewGroup container, int position);
 
-        public virtual void DestroyItem(ViewGroup container, int position, Java.Lang.Object objectValue)
-        {
-        }
+        public abstract void DestroyItem(ViewGroup container, int position, Java.Lang.Object objectValue);
     }
 
     /// <summary>Keeps the current page and its neighbours instantiated; shows the current one.</summary>
@@ -413,7 +376,7 @@ namespace Android.Support.V4.View
         {
         }
 
-        protected ViewPager(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        protected ViewPager(IntPtr javaReference, JniHandleOwnership transfer) : base(null)
         {
         }
 
@@ -514,23 +477,13 @@ namespace Android.Support.V4.Widget
         public const int Start = 8388611;
     }
 
-    /// <summary>Children with layout_gravity start/left/end/right are drawers, shown only while open.</summary>
+    /// <summary>A child with layout_gravity start is the drawer, shown only while open.</summary>
     public class DrawerLayout : ViewGroup
     {
         internal bool Open;
 
-        public DrawerLayout(Context context) : base(context)
-        {
-        }
-
         public DrawerLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
-        }
-
-        internal static bool IsDrawer(global::Android.Views.View v)
-        {
-            var g = v.LayoutGravity ?? "";
-            return g.Contains("start") || g.Contains("left") || g.Contains("end") || g.Contains("right");
         }
 
         public virtual void OpenDrawer(int gravity)
@@ -545,7 +498,7 @@ namespace Android.Support.V4.Widget
 
         internal override IEnumerable<global::Android.Views.View> Shown
         {
-            get { return Children.Where(c => Open || !IsDrawer(c)); }
+            get { return Children.Where(c => Open || c.LayoutGravity != "start"); }
         }
 
         internal override string Describe()
@@ -557,10 +510,6 @@ namespace Android.Support.V4.Widget
     public class SwipeRefreshLayout : ViewGroup
     {
         private IOnRefreshListener listener;
-
-        public SwipeRefreshLayout(Context context) : base(context)
-        {
-        }
 
         public SwipeRefreshLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {

@@ -14,12 +14,6 @@ namespace Android.Support.V7.App
 {
     public class ActionBar : Java.Lang.Object
     {
-        internal Android.Support.V7.Widget.Toolbar Toolbar;
-
-        internal ActionBar()
-        {
-        }
-
         public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp)
         {
         }
@@ -31,21 +25,11 @@ namespace Android.Support.V7.App
 
     public class AppCompatActivity : Android.Support.V4.App.FragmentActivity
     {
-        private ActionBar actionBar;
-
-        public AppCompatActivity()
-        {
-        }
-
-        public virtual ActionBar SupportActionBar
-        {
-            get { return actionBar; }
-        }
+        public virtual ActionBar SupportActionBar { get; } = new ActionBar();
 
         /// <summary>The toolbar shows the options menu, built on the next pass of the main thread.</summary>
         public virtual void SetSupportActionBar(Android.Support.V7.Widget.Toolbar toolbar)
         {
-            actionBar = new ActionBar { Toolbar = toolbar };
             toolbar.Owner = this;
             InvalidateOptionsMenu();
         }
@@ -68,7 +52,7 @@ namespace Android.Support.V7.App
 
         internal override string Message
         {
-            get { return string.Join(" ", new[] { message }.Concat(ContentView?.Texts(false) ?? new string[0]).Where(t => !string.IsNullOrEmpty(t))); }
+            get { return string.Join(" ", new[] { message, base.Message }.Where(t => !string.IsNullOrEmpty(t))); }
         }
 
         internal override List<(string Role, string Text, Action Press)> Buttons
@@ -99,21 +83,20 @@ namespace Android.Support.V7.App
 
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler)
             {
-                return Button("positive", text, handler, -1);
+                return Button("positive", text, handler);
             }
 
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler)
             {
-                return Button("negative", text, handler, -2);
+                return Button("negative", text, handler);
             }
 
-            private Builder Button(string role, string text, EventHandler<DialogClickEventArgs> handler, int which)
+            private Builder Button(string role, string text, EventHandler<DialogClickEventArgs> handler)
             {
-                var d = dialog;
-                d.buttons.Add((role, text, () =>
+                dialog.buttons.Add((role, text, () =>
                 {
-                    handler?.Invoke(d, new DialogClickEventArgs(which));
-                    d.Dismiss();
+                    handler?.Invoke(dialog, new DialogClickEventArgs());
+                    dialog.Dismiss();
                 }));
                 return this;
             }
@@ -138,10 +121,6 @@ namespace Android.Support.V7.Widget
     {
         internal Android.App.Activity Owner;
 
-        public Toolbar(Context context) : base(context)
-        {
-        }
-
         public Toolbar(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -156,10 +135,6 @@ namespace Android.Support.V7.Widget
 
     public class SwitchCompat : Android.Widget.CompoundButton
     {
-        public SwitchCompat(Context context) : base(context)
-        {
-        }
-
         public SwitchCompat(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -170,10 +145,6 @@ namespace Android.Support.V7.Widget
     {
         private Adapter adapter;
         private bool pending;
-
-        public RecyclerView(Context context) : base(context)
-        {
-        }
 
         public RecyclerView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
@@ -202,7 +173,7 @@ namespace Android.Support.V7.Widget
                 for (int i = 0; i < adapter.ItemCount; i++)
                 {
                     var holder = adapter.OnCreateViewHolder(this, 0);
-                    holder.Position = i;
+                    holder.AdapterPosition = i;
                     adapter.OnBindViewHolder(holder, i);
                     AddView(holder.ItemView);
                 }
@@ -218,10 +189,6 @@ namespace Android.Support.V7.Widget
         {
             internal event Action Changed;
 
-            protected Adapter()
-            {
-            }
-
             public abstract int ItemCount { get; }
 
             public abstract void OnBindViewHolder(ViewHolder holder, int position);
@@ -236,14 +203,6 @@ namespace Android.Support.V7.Widget
 
         public abstract class LayoutManager : Java.Lang.Object
         {
-            public LayoutManager()
-            {
-            }
-
-            protected LayoutManager(IntPtr javaReference, JniHandleOwnership transfer)
-            {
-            }
-
             public virtual bool CanScrollVertically()
             {
                 return true;
@@ -253,17 +212,13 @@ namespace Android.Support.V7.Widget
         public abstract class ViewHolder : Java.Lang.Object
         {
             internal View ItemView;
-            internal int Position = -1;
 
             public ViewHolder(View itemView)
             {
                 ItemView = itemView;
             }
 
-            public int AdapterPosition
-            {
-                get { return Position; }
-            }
+            public int AdapterPosition { get; internal set; } = -1;
         }
     }
 
@@ -281,7 +236,7 @@ namespace Android.Support.V7.Widget
         {
         }
 
-        protected GridLayoutManager(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        protected GridLayoutManager(IntPtr javaReference, JniHandleOwnership transfer)
         {
         }
     }
@@ -298,10 +253,6 @@ namespace Android.Support.Design.Widget
 {
     public class AppBarLayout : Android.Widget.LinearLayout
     {
-        public AppBarLayout(Context context) : base(context)
-        {
-        }
-
         public AppBarLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -316,10 +267,6 @@ namespace Android.Support.Design.Widget
 
     public class FloatingActionButton : Android.Widget.ImageView
     {
-        public FloatingActionButton(Context context) : base(context)
-        {
-        }
-
         public FloatingActionButton(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -328,34 +275,21 @@ namespace Android.Support.Design.Widget
     /// <summary>The drawer's menu (InflateMenu) under its header view (app:headerLayout).</summary>
     public class NavigationView : Android.Widget.FrameLayout
     {
-        internal readonly List<View> Headers = new List<View>();
+        internal readonly View Header;
         internal readonly Menu Menu = new Menu();
-
-        public NavigationView(Context context) : base(context)
-        {
-        }
 
         public NavigationView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
-            var xml = (attrs as LayoutInflater.XmlAttrs)?.Element;
-            if (xml == null)
-                return;
-            var header = Res.Ref(Res.Attr(xml, "headerLayout"));
-            if (header != 0)
-            {
-                Headers.Add(LayoutInflater.From(context).Inflate(header, null, false));
-                Headers[0].ParentGroup = this;
-            }
-            var menu = Res.Ref(Res.Attr(xml, "menu"));
-            if (menu != 0)
-                InflateMenu(menu);
+            var xml = ((LayoutInflater.XmlAttrs)attrs).Element;
+            Header = LayoutInflater.From(context).Inflate(Res.Ref(Res.Attr(xml, "headerLayout")), null, false);
+            Header.ParentGroup = this;
         }
 
         public event EventHandler<NavigationItemSelectedEventArgs> NavigationItemSelected;
 
         public virtual View GetHeaderView(int index)
         {
-            return index < Headers.Count ? Headers[index] : null;
+            return Header;
         }
 
         public virtual void InflateMenu(int resId)
@@ -370,7 +304,7 @@ namespace Android.Support.Design.Widget
 
         internal override IEnumerable<View> Shown
         {
-            get { return Headers.Concat(Children); }
+            get { return new[] { Header }.Concat(Children); }
         }
 
         public class NavigationItemSelectedEventArgs : EventArgs
@@ -387,10 +321,6 @@ namespace Android.Support.Design.Widget
     public class TabLayout : ViewGroup
     {
         internal Android.Support.V4.View.ViewPager Pager;
-
-        public TabLayout(Context context) : base(context)
-        {
-        }
 
         public TabLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
@@ -411,10 +341,6 @@ namespace Android.Support.Design.Widget
 
     public class TextInputLayout : Android.Widget.LinearLayout
     {
-        public TextInputLayout(Context context) : base(context)
-        {
-        }
-
         public TextInputLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -431,7 +357,6 @@ namespace Android.Support.Design.Widget
 
 namespace Android.Support.Annotation
 {
-    [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.Field | AttributeTargets.Method | AttributeTargets.Property)]
     public sealed class ColorIntAttribute : Attribute
     {
     }

@@ -1,14 +1,11 @@
-// Stand-in for Plugin.CurrentActivity: the current activity is the top of the stand-in's stack.
+// Stand-in for Plugin.CurrentActivity: the app only calls Init, which has nothing to do here.
 using Android.App;
 using Android.OS;
-using AndroidStub;
 
 namespace Plugin.CurrentActivity
 {
     public interface ICurrentActivity
     {
-        Activity Activity { get; }
-
         void Init(Activity activity, Bundle bundle);
     }
 
@@ -18,8 +15,6 @@ namespace Plugin.CurrentActivity
 
         class TopActivity : ICurrentActivity
         {
-            public Activity Activity => Host.Top;
-
             public void Init(Activity activity, Bundle bundle)
             {
             }

@@ -19,12 +19,6 @@ namespace AndroidStub
             maps.Add(map);
         }
 
-        // Forgets the maps of a stopped device.
-        internal static void Reset()
-        {
-            maps.Clear();
-        }
-
         // The last map handed out whose fragment's view is showing in the top activity.
         static GoogleMap Visible()
         {

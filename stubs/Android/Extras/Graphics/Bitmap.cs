@@ -16,21 +16,15 @@ namespace Android.Graphics
 
         internal SKBitmap Skia { get; }
 
-        public int Width => Skia.Width;
-
-        public int Height => Skia.Height;
-
         public static Bitmap CreateBitmap(int width, int height, Config config)
         {
-            var skia = new SKBitmap(width, height, SKColorType.Rgba8888, SKAlphaType.Premul);
-            skia.Erase(SKColors.Transparent);
-            return new Bitmap(skia);
+            return new Bitmap(new SKBitmap(width, height, SKColorType.Rgba8888, SKAlphaType.Premul));
         }
 
         public bool Compress(CompressFormat format, int quality, Stream stream)
         {
             using (var image = SKImage.FromBitmap(Skia))
-            using (var data = image.Encode(format.Format, quality))
+            using (var data = image.Encode(SKEncodedImageFormat.Jpeg, quality))
             {
                 if (data == null)
                     return false;
@@ -39,16 +33,10 @@ namespace Android.Graphics
             }
         }
 
+        // Jpeg is the only format the app asks for.
         public sealed class CompressFormat : Java.Lang.Object
         {
-            CompressFormat(SKEncodedImageFormat format)
-            {
-                Format = format;
-            }
-
-            internal SKEncodedImageFormat Format { get; }
-
-            public static CompressFormat Jpeg { get; } = new CompressFormat(SKEncodedImageFormat.Jpeg);
+            public static CompressFormat Jpeg { get; } = new CompressFormat();
         }
 
         public sealed class Config : Java.Lang.Object
@@ -122,35 +110,21 @@ namespace Android.Graphics
             this.bitmap = bitmap;
         }
 
-        internal SKCanvas Open() => new SKCanvas(bitmap.Skia);
+        public virtual int Width => bitmap.Skia.Width;
 
-        public virtual int Width => bitmap.Width;
-
-        public virtual int Height => bitmap.Height;
+        public virtual int Height => bitmap.Skia.Height;
     }
 
+    // Nothing reads a colour's value back, so none is kept.
     public struct Color
     {
-        readonly int argb;
-
-        public Color(int argb)
-        {
-            this.argb = argb;
-        }
-
-        public int ToArgb() => argb;
-
         // "#RRGGBB" or "#AARRGGBB", as Android parses them.
         public static Color ParseColor(string colorString)
         {
-            if (colorString == null || colorString.Length < 2 || colorString[0] != '#'
-                || !uint.TryParse(colorString.Substring(1), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out uint value))
+            if (colorString == null || (colorString.Length != 7 && colorString.Length != 9) || colorString[0] != '#'
+                || !uint.TryParse(colorString.Substring(1), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out _))
                 throw new ArgumentException("Unknown color: " + colorString);
-            if (colorString.Length == 7)
-                value |= 0xFF000000;
-            else if (colorString.Length != 9)
-                throw new ArgumentException("Unknown color: " + colorString);
-            return new Color(unchecked((int)value));
+            return new Color();
         }
     }
 
@@ -172,11 +146,8 @@ namespace Android.Graphics
         public Point(int x, int y)
         {
             X = x;
-            Y = y;
         }
 
         public int X { get; set; }
-
-        public int Y { get; set; }
     }
 }

@@ -8,7 +8,6 @@ namespace Plugin.Permissions.Abstractions
 {
     public enum Permission
     {
-        Unknown
     }
 
     public enum PermissionStatus
