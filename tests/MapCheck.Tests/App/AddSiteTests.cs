@@ -10,7 +10,7 @@ namespace MapCheck.Tests.App
         [Fact]
         public void InspectorAddsASiteThatReachesTheServerWithItsPhoto()
         {
-            using (var app = new AppSession(location: "54.7232,55.9288,5", before: MapTests.Online(5, ServerFixture.InspectorLogin, ServerFixture.InspectorPassword, 4)))
+            using (var app = new AppSession(location: "54.7232,55.9288,5", before: Given.User(ServerFixture.InspectorLogin, ServerFixture.InspectorPassword, 4)))
             {
                 Environment.SetEnvironmentVariable("DEVICE_CAMERA", app.Picture());
                 app.WaitFor("activity MainActivity");
@@ -46,7 +46,7 @@ namespace MapCheck.Tests.App
         [Fact]
         public void SiteMustBeWithin150MetresOfTheUser()
         {
-            using (var app = new AppSession(location: "54.7232,55.9288,5", before: MapTests.Online(5, ServerFixture.InspectorLogin, ServerFixture.InspectorPassword, 4)))
+            using (var app = new AppSession(location: "54.7232,55.9288,5", before: Given.User(ServerFixture.InspectorLogin, ServerFixture.InspectorPassword, 4)))
             {
                 app.WaitFor("activity MainActivity");
                 app.Run("menu add");

@@ -10,7 +10,7 @@ namespace MapCheck.Tests.App
         [Fact]
         public void InspectorEditIsSentAndLeavesTheQueue()
         {
-            using (var app = new AppSession(location: "54.7405,55.9543,5", before: MapTests.Online(5, ServerFixture.InspectorLogin, ServerFixture.InspectorPassword, 4)))
+            using (var app = new AppSession(location: "54.7405,55.9543,5", before: Given.User(ServerFixture.InspectorLogin, ServerFixture.InspectorPassword, 4)))
             {
                 Environment.SetEnvironmentVariable("DEVICE_CAMERA", app.Picture());
                 app.WaitFor("txtViewIssueId TextView \"№: 130\"");

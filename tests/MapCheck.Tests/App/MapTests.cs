@@ -3,27 +3,12 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Threading;
-using MapCheck.Core.Framework.Database.DAL;
-using MapCheck.Core.Framework.DomainModel;
 using Xunit;
 
 namespace MapCheck.Tests.App
 {
     public class MapTests
     {
-        /// <summary>
-        /// A stored user whose first full download is under way: the screens read the server
-        /// (online mode) and no other download starts.
-        /// </summary>
-        internal static Action<Database> Online(int userId, string login, string password, int role)
-        {
-            return db =>
-            {
-                db.User.Insert(new User { UserId = userId, Login = login, Password = password, RoleId = role });
-                db.Setting.InsertOrReplace("SettingLoadUpdated", "True");
-            };
-        }
-
         /// <summary>The markers' positions ("lat, lon") once at least count are shown.</summary>
         private static string[] Markers(AppSession app, int count)
         {
@@ -37,11 +22,11 @@ namespace MapCheck.Tests.App
         // A crew has "only mine" on and its taps open the checkup; an inspector sees every site
         // and its taps open the editor.
         [Theory]
-        [InlineData(ServerFixture.CrewLogin, ServerFixture.CrewPassword, 17, 5, "activity CheckupActivity", "\"№")]
-        [InlineData(ServerFixture.InspectorLogin, ServerFixture.InspectorPassword, 5, 4, "activity EditInspectorIssueActivity", "\"№: ")]
-        public void MapShowsTheUsersSitesAroundTheCameraAndOpensOne(string login, string password, int userId, int role, string opens, string number)
+        [InlineData(ServerFixture.CrewLogin, ServerFixture.CrewPassword, 5, "activity CheckupActivity", "\"№")]
+        [InlineData(ServerFixture.InspectorLogin, ServerFixture.InspectorPassword, 4, "activity EditInspectorIssueActivity", "\"№: ")]
+        public void MapShowsTheUsersSitesAroundTheCameraAndOpensOne(string login, string password, int role, string opens, string number)
         {
-            using (var app = new AppSession(location: "54.73,55.95,5", before: Online(userId, login, password, role)))
+            using (var app = new AppSession(location: "54.73,55.95,5", before: Given.User(login, password, role)))
             {
                 app.WaitFor("activity MainActivity");
                 app.Run("nav rm");
@@ -49,7 +34,7 @@ namespace MapCheck.Tests.App
 
                 // At zoom 13 the map shows about ±0.063° of latitude and ±0.031° of longitude
                 // here, so the Sterlitamak sites are out.
-                var sites = app.Server.Seed["issues"].Where(i => (role == 4 || (int?)i["assigned"] == userId)
+                var sites = app.Server.Seed["issues"].Where(i => (role == 4 || (int?)i["assigned"] == 17)
                         && Math.Abs((double)i["fields"]["33"] - 54.73) < 0.063 && Math.Abs((double)i["fields"]["34"] - 55.95) < 0.031)
                     .ToDictionary(i => string.Format(CultureInfo.InvariantCulture, "{0}, {1}", (double)i["fields"]["33"], (double)i["fields"]["34"]), i => (int)i["id"]);
                 var shown = Markers(app, sites.Count);

@@ -59,7 +59,7 @@ namespace MapCheck.Tests.App
             var edit = new IssueAttachmentsModel { IssueAttachments = new IssueAttachments { Id = 130, Subject = "г Уфа, ул Новая, д 1", Uploads = new List<UploadModel>() } };
             using (var app = new AppSession(location: CheckupTests.Here, offline: true, before: db =>
             {
-                db.User.Insert(new User { UserId = 5, Login = ServerFixture.InspectorLogin, Password = ServerFixture.InspectorPassword, RoleId = 4 });
+                Given.User(ServerFixture.InspectorLogin, ServerFixture.InspectorPassword, 4, false)(db);
                 db.UpdatedIssues.InsertOrReplace(new UpdateIssue { Id = 130, Json = JsonConvert.SerializeObject(edit) });
             }))
             {
