@@ -9,9 +9,12 @@ namespace Xamarin.Essentials
 {
     internal static class DeviceGeolocation
     {
-        // Called once per process, from CrossGeolocator's static constructor.
+        // Called from CrossGeolocator's static constructor. The package is shared by every device
+        // of the process (each app has a load context of its own), so it is patched only once.
         internal static void Apply()
         {
+            if (Harmony.HasAnyPatches("device.geolocation"))
+                return;
             new Harmony("device.geolocation").Patch(
                 AccessTools.Method(typeof(Geolocation), nameof(Geolocation.GetLocationAsync), new[] { typeof(GeolocationRequest) }),
                 prefix: new HarmonyMethod(typeof(DeviceGeolocation), nameof(Prefix)));
