@@ -145,7 +145,7 @@ namespace MapCheck.Droid.Services
                     var model = JsonConvert.DeserializeObject<IssueAttachmentsModel>(item.Json);
                     // Each photo gets a server token first; local paths are uploaded here and
                     // replaced by the returned token.
-                    foreach (var photo in model.IssueAttachments.Uploads)
+                    foreach (var photo in model.IssueAttachments.Uploads ?? new List<UploadModel>())
                     {
                         var token = GetToken(photo);
                         photo.Token = token;
@@ -153,9 +153,10 @@ namespace MapCheck.Droid.Services
 
                     try
                     {
-                        // Sends only when every photo has a server token; otherwise the item is
-                        // marked as an error and retried on a later run.
-                        if (IsValidePhotos(model.IssueAttachments.Uploads))
+                        // Without photos the update is sent at once. With photos it is sent only
+                        // when every photo has a server token; otherwise the item is marked as an
+                        // error and retried on a later run.
+                        if (model.IssueAttachments.Uploads == null || IsValidePhotos(model.IssueAttachments.Uploads))
                         {
                             var rps = SplashScreen.ApiClient.Issue.UpdateObgectInspector(model);
                             if (rps == System.Net.HttpStatusCode.OK)

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -56,7 +55,8 @@ namespace MapCheck.Tests.App
         [Fact]
         public void AlarmSendsQueuedEditThatLeavesTheQueueAndTheListShowsIt()
         {
-            var edit = new IssueAttachmentsModel { IssueAttachments = new IssueAttachments { Id = 130, Subject = "г Уфа, ул Новая, д 1", Uploads = new List<UploadModel>() } };
+            // An edit saved without a new photo is queued with no uploads.
+            var edit = new IssueAttachmentsModel { IssueAttachments = new IssueAttachments { Id = 130, Subject = "г Уфа, ул Новая, д 1", Uploads = null } };
             using (var app = new AppSession(location: CheckupTests.Here, offline: true, before: db =>
             {
                 Given.User(ServerFixture.InspectorLogin, ServerFixture.InspectorPassword, 4, false)(db);
