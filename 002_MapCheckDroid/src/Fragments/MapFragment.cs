@@ -119,8 +119,9 @@ namespace MapCheck.Droid.Fragments
 
                 Android.Content.Intent intent;
 
-                // RoleId is set only by a successful server response. Until then it stays 0 and
-                // every tap opens CheckupActivity.
+                // RoleId comes from the signed-in user once the data is stored locally, and from a
+                // successful server response before that; until then it stays 0 and every tap
+                // opens CheckupActivity.
                 if (RoleId == 4)
                     intent = new Android.Content.Intent(Activity, typeof(EditInspectorIssueActivity));
                 else
@@ -163,6 +164,7 @@ namespace MapCheck.Droid.Fragments
 
                 if (SplashScreen.SettingDateUpdate != null)
                 {
+                    RoleId = SplashScreen.User.RoleId;
                     Task.Run(async () =>
                     {
                         var position = MainActivity.UserPosition == null ? new Core.Framework.Helpers.Models.LatLonModel() : new Core.Framework.Helpers.Models.LatLonModel() { Latitude = MainActivity.UserPosition.Latitude, Longitude = MainActivity.UserPosition.Longitude };

@@ -45,5 +45,20 @@ namespace MapCheck.Tests.App
                 app.WaitFor(number + sites[shown[0]] + "\"");
             }
         }
+
+        // After the full download the markers come from the store, and the role from the user.
+        [Fact]
+        public void InspectorAfterTheFullDownloadOpensTheEditorFromTheMap()
+        {
+            using (var app = new AppSession(location: "54.73,55.95,5", before: Given.User(ServerFixture.InspectorLogin, ServerFixture.InspectorPassword, 4, false)))
+            {
+                SyncTests.Downloaded(app);
+                app.Run("nav rm");
+                app.Run("camera 54.73 55.95");
+                Markers(app, 1);
+                app.Run("marker 0");
+                app.WaitFor("activity EditInspectorIssueActivity");
+            }
+        }
     }
 }
