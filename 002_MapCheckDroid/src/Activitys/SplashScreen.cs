@@ -159,10 +159,11 @@ namespace MapCheck.Droid.Activitys
                                 break;
                             }
                             // A 401 means the stored credentials were rejected, so the local user
-                            // is deleted before returning to login.
+                            // and the date of the full download are deleted before returning to login.
                             case System.Net.HttpStatusCode.Unauthorized:
                             {
                                 await Database.User.RemoveAsync();
+                                await Database.Setting.RemoveAsync("SettingDateUpdated");
                                 intent = new Intent(this, typeof(AuthorizationActivity));
                                 break;
                             }

@@ -36,13 +36,17 @@ namespace MapCheck.Tests.App
             }
         }
 
+        // The refused user goes with the date of the full download, so signing in again lists
+        // the sites instead of an empty store.
         [Fact]
-        public void StoredUserRefusedByTheServerIsRemoved()
+        public void StoredUserRefusedByTheServerIsRemovedAndSigningInAgainShowsTheList()
         {
-            using (var app = new AppSession(before: Given.User(ServerFixture.CrewLogin, "changed", 5)))
+            using (var app = new AppSession(location: Given.Location, before: Given.User(ServerFixture.CrewLogin, "changed", 5) + Given.DownloadedToday))
             {
                 app.WaitFor("btn_authorization");
                 Assert.Null(app.Database.User.Get());
+                app.SignIn(ServerFixture.CrewLogin, ServerFixture.CrewPassword);
+                Given.Rows(app, "101,109");
             }
         }
 
@@ -65,8 +69,7 @@ namespace MapCheck.Tests.App
         [Fact]
         public void AboutThenSignOutThenBackTwiceLeaves()
         {
-            Action<Database> downloadedToday = db => db.Setting.InsertOrReplace("SettingDateUpdated", DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"));
-            using (var app = new AppSession(location: Given.Location, before: Given.User(ServerFixture.InspectorLogin, ServerFixture.InspectorPassword, 4, false) + downloadedToday))
+            using (var app = new AppSession(location: Given.Location, before: Given.User(ServerFixture.InspectorLogin, ServerFixture.InspectorPassword, 4, false) + Given.DownloadedToday))
             {
                 app.WaitFor("activity MainActivity");
                 Assert.Contains("DIALOG: О программе | Версия: 1.0 | Ок", app.Run("nav about"));
@@ -87,6 +90,8 @@ namespace MapCheck.Tests.App
     internal static class Given
     {
         public const string Location = "54.7115,55.946,5";
+
+        public static readonly Action<Database> DownloadedToday = db => db.Setting.InsertOrReplace("SettingDateUpdated", DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"));
 
         /// <summary>
         /// A stored user; online: the list stays on the server (the full download is marked as
