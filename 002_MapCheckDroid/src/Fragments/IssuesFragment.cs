@@ -341,7 +341,8 @@ namespace MapCheck.Droid.Fragments
                             this.filter,
                             project,
                             MainActivity.FilterExport,
-                            MainActivity.FilterAssignTo);
+                            MainActivity.FilterAssignTo,
+                            ((MainActivity)this.Activity).IsOfflineIssue);
 
                         // Offline mode pages by comparing the stored count for the current filters
                         // with the items already shown; when nothing more is stored it returns

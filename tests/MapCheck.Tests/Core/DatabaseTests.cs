@@ -160,15 +160,16 @@ namespace MapCheck.Tests.Core
         }
 
         [Theory]
-        [InlineData("ленина", null, null, null, 2)]
-        [InlineData("2", null, null, null, 1)]
-        [InlineData(null, "Юг", null, null, 2)]
-        [InlineData(null, null, "true", "12", 1)]
-        public void Issue_GetCountByStatus_CountsFilteredRows(string filter, string project, string export, string assignee, int expected)
+        [InlineData("ленина", null, null, null, false, 2)]
+        [InlineData("2", null, null, null, false, 1)]
+        [InlineData(null, "Юг", null, null, false, 2)]
+        [InlineData(null, null, "true", "12", false, 1)]
+        [InlineData(null, null, null, null, true, 2)]
+        public void Issue_GetCountByStatus_CountsFilteredRows(string filter, string project, string export, string assignee, bool offline, int expected)
         {
             SeedIssues();
 
-            Assert.Equal(expected, db.Issue.GetCountByStatus(1, -1, filter, project, export, assignee));
+            Assert.Equal(expected, db.Issue.GetCountByStatus(1, -1, filter, project, export, assignee, offline));
         }
 
         [Fact]

@@ -262,19 +262,19 @@ namespace MapCheck.Core.Framework.Database.DAL.Classes
             }
         }
 
-        public Task<int> GetCountByStatusAsync(int userId, int statusId, string filter = null, string project = null, string filterExport = null, string filtesAssignTo = null)
+        public Task<int> GetCountByStatusAsync(int userId, int statusId, string filter = null, string project = null, string filterExport = null, string filtesAssignTo = null, bool isEditOffline = false)
         {
             return Task.Run(() =>
             {
-                return GetCountByStatus(userId, statusId, filter, project, filterExport, filtesAssignTo);
+                return GetCountByStatus(userId, statusId, filter, project, filterExport, filtesAssignTo, isEditOffline);
             });
         }
 
         /// <summary>
-        /// Counts matching issues by loading the full rows and counting them in memory. Unless an
-        /// all-digit filter is given, the status is not applied.
+        /// Counts matching issues by loading the full rows and counting them in memory. The status
+        /// is not applied.
         /// </summary>
-        public int GetCountByStatus(int userId, int statusId, string filter = null, string project = null, string filterExport = null, string filtesAssignTo = null)
+        public int GetCountByStatus(int userId, int statusId, string filter = null, string project = null, string filterExport = null, string filtesAssignTo = null, bool isEditOffline = false)
         {
             string queryForDist = "SELECT * FROM Issue WHERE UserId == " + userId;
             var args = new List<object>();
@@ -311,6 +311,7 @@ namespace MapCheck.Core.Framework.Database.DAL.Classes
                 args.Add("%\"assigned_to\":{\"id\":" + filtesAssignTo + "%");
             }
 
+            queryForDist += isEditOffline ? " AND (Id < 0 OR IsUpdate = true)" : string.Empty;
             using (SQLite.SQLiteConnection conn = Database.GetConnetcion(Path))
             {
                 return conn.Query<Issue>(queryForDist, args.ToArray()).Count;
