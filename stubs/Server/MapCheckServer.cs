@@ -159,6 +159,8 @@ namespace MapCheck.Server
             {
                 var bytes = new MemoryStream();
                 await r.Body.CopyToAsync(bytes);
+                if (bytes.Length == 0)
+                    return Results.Json(new { errors = new[] { "File is empty" } }, statusCode: 422);
                 var token = Guid.NewGuid().ToString("N");
                 uploads[token] = bytes.ToArray();
                 return Results.Json(new { upload = new { token } }, statusCode: 201);

@@ -77,6 +77,15 @@ namespace MapCheck.Tests.Api
         }
 
         [Fact]
+        public void RefusedUploadKeepsTheServersStatus()
+        {
+            var result = api.Upload.UploadFile(new byte[0]);
+
+            Assert.Equal((HttpStatusCode)422, result.StatusCod);
+            Assert.Null(result.Upload);
+        }
+
+        [Fact]
         public void UpdatedIssueKeepsTheEdits()
         {
             var model = api.Issue.GetIssueById(101);

@@ -159,6 +159,17 @@ namespace MapCheck.Tests.Core
             Assert.Equal(expected, Ids(list));
         }
 
+        [Fact]
+        public void Issue_GetListAll_DistanceSortPutsAnIssueWithoutCoordinatesLast()
+        {
+            SeedIssues();
+            AddIssue(7, "Без координат", 1, "Юг", 5, false, null, false, null);
+
+            var list = db.Issue.GetListAll(1, -1, "", "SortDistance", model: new LatLonModel { Latitude = 55.75, Longitude = 37.60 });
+
+            Assert.Equal("1,3,2,-1,7", Ids(list));
+        }
+
         [Theory]
         [InlineData("ленина", null, null, null, false, 2)]
         [InlineData("2", null, null, null, false, 1)]

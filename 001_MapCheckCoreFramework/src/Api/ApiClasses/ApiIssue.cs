@@ -140,7 +140,7 @@ namespace MapCheck.Core.Framework.Api.ApiClasses
 
             string url = $"https://inspections.example/api_checkups_issues?sort=created_on{sortStr}&status_id={ stat }";
             if (!string.IsNullOrEmpty(filter))
-                url += IsDigitsOnly(filter) ? $"&issue_id={ filter }" : $"&subject=~{ filter }";
+                url += IsDigitsOnly(filter) ? $"&issue_id={ filter }" : $"&subject=~{ Uri.EscapeDataString(filter) }";
             // The limit is sent under the name offset, together with the page number.
             url += $"&offset={ limit }&page_number={ pageNuber }";
             url += projectId == -1 ? string.Empty : $"&project_id={ projectId }";

@@ -30,9 +30,8 @@ namespace MapCheck.Core.Framework.Api.ApiClasses
                 return new UploadPhotoModel { StatusCod = HttpStatusCode.InternalServerError };
 
             var data = JsonConvert.DeserializeObject<UploadPhotoModel>(res.Content);
-            // Any response with a body is marked Created, whatever status the server actually
-            // returned.
-            data.StatusCod = HttpStatusCode.Created;
+            // The server's own status, so a rejected upload is not taken for a created one.
+            data.StatusCod = res.StatusCode;
             return data;
         }
     }

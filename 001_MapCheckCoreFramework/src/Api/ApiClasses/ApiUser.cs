@@ -30,7 +30,16 @@ namespace MapCheck.Core.Framework.Api.ApiClasses
             // code, such as 401, rather than as 500.
             if (string.IsNullOrEmpty(res.Content))
                 return new UserDataModel { StatusCod = res.StatusCode };
-            var data = JsonConvert.DeserializeObject<UserDataModel>(res.Content);
+            UserDataModel data;
+            try
+            {
+                data = JsonConvert.DeserializeObject<UserDataModel>(res.Content);
+            }
+            catch (JsonException)
+            {
+                // A body that is not JSON, such as an error page, keeps the real status too.
+                return new UserDataModel { StatusCod = res.StatusCode };
+            }
             data.StatusCod = res.StatusCode;
             return data;
         }

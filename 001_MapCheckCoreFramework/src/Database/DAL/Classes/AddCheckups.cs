@@ -46,7 +46,7 @@ namespace MapCheck.Core.Framework.Database.DAL.Classes
         }
 
         /// <summary>
-        /// Returns the Id of the last row read back after the insert, or 0 if the table is empty.
+        /// Returns the Id that the insert gave the model.
         /// </summary>
         public int Inser(AddCheckup model)
         {
@@ -54,9 +54,8 @@ namespace MapCheck.Core.Framework.Database.DAL.Classes
             {
                 db.Insert(model);
 
-                // The Id is taken from the table's last row, not from the model.
-                var checkup = db.Table<AddCheckup>().LastOrDefault();
-                return checkup == null ? 0 : checkup.Id;
+                // Insert sets the auto-increment Id on the model itself.
+                return model.Id;
             }
         }
         #endregion

@@ -230,9 +230,16 @@ namespace MapCheck.Core.Framework.Database.DAL.Classes
                         {
                             var obj = Newtonsoft.Json.JsonConvert.DeserializeObject<Api.Models.IssueModel>(item.Json);
                             // Custom fields 33 and 34 are read as latitude and longitude in
-                            // invariant culture, so a dot is the decimal mark. The issue JSON has
-                            // to contain both fields with numeric values, or this line throws.
-                            var loc = new Location(double.Parse(obj.CustomFields.FirstOrDefault(a => a.Id == 33).Value.ToString(), CultureInfo.InvariantCulture), double.Parse(obj.CustomFields.FirstOrDefault(a => a.Id == 34).Value.ToString(), CultureInfo.InvariantCulture));
+                            // invariant culture, so a dot is the decimal mark. An issue without
+                            // both of them has no distance and goes to the end of the list.
+                            var lat = obj.CustomFields?.FirstOrDefault(a => a.Id == 33)?.Value?.ToString();
+                            var lon = obj.CustomFields?.FirstOrDefault(a => a.Id == 34)?.Value?.ToString();
+                            if (string.IsNullOrEmpty(lat) || string.IsNullOrEmpty(lon))
+                            {
+                                item.Distance = double.MaxValue;
+                                continue;
+                            }
+                            var loc = new Location(double.Parse(lat, CultureInfo.InvariantCulture), double.Parse(lon, CultureInfo.InvariantCulture));
                             var distance = Location.CalculateDistance(new Location((double)model.Latitude, (double)model.Longitude), loc, DistanceUnits.Kilometers);
                             item.Distance = distance;
                         }
