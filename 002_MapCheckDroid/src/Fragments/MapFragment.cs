@@ -152,6 +152,8 @@ namespace MapCheck.Droid.Fragments
         private void SetMarckers(GoogleMap.CameraChangeEventArgs e)
         {
             timer.Stop();
+            // The map may only be read on the UI thread, so the visible area is taken here.
+            VisibleRegion visibleRegion = e == null ? null : Map.Projection.VisibleRegion;
             timer = new System.Timers.Timer(1500);
             timer.Elapsed += (l, p) =>
             {
@@ -232,23 +234,19 @@ namespace MapCheck.Droid.Fragments
                     if (e == null)
                         return;
 
-                    VisibleRegion visibleRegion = Map.Projection.VisibleRegion;
-
                     var lat = e.Position.Target.Latitude;
                     var lon = e.Position.Target.Longitude;
 
                     // The visible extent is worked out from averaged edges. For example, a top at
-                    // 55.2 and a bottom at 54.8 give deltaLat = 0.4. Taking Abs before subtracting
-                    // only gives the span while both edges share a sign, so it is wrong across the
-                    // equator or the antimeridian.
+                    // 55.2 and a bottom at 54.8 give deltaLat = 0.4.
                     var farTop = (visibleRegion.FarLeft.Latitude + visibleRegion.FarRight.Latitude) / 2;
                     var farBotton = (visibleRegion.NearLeft.Latitude + visibleRegion.NearRight.Latitude) / 2;
 
                     var farRight = (visibleRegion.FarLeft.Longitude + visibleRegion.NearLeft.Longitude) / 2;
                     var farLeft = (visibleRegion.FarRight.Longitude + visibleRegion.NearRight.Longitude) / 2;
 
-                    var deltaLat = Math.Abs(Math.Abs(farTop) - Math.Abs(farBotton));
-                    var deltaLon = Math.Abs(Math.Abs(farLeft) - Math.Abs(farRight));
+                    var deltaLat = Math.Abs(farTop - farBotton);
+                    var deltaLon = Math.Abs(farLeft - farRight);
 
                     Task.Run(async () =>
                     {
@@ -300,8 +298,9 @@ namespace MapCheck.Droid.Fragments
                     });
                 }
 
-                // The timer is left stopped so it fires once per debounce, not every 1500 ms.
-                timer.Stop();
+                // This timer is left stopped so it fires once per debounce, not every 1500 ms; a
+                // newer one started meanwhile keeps running.
+                ((System.Timers.Timer)l).Stop();
             };
 
             timer.Start();

@@ -65,7 +65,8 @@ namespace Android.Gms.Maps
 
         public int MapType { get; set; }
 
-        public Projection Projection => new Projection(Camera);
+        // As on a device, the map may only be read on the main thread.
+        public Projection Projection => Host.IsMainThread ? new Projection(Camera) : throw new InvalidOperationException("Not on the main thread");
 
         public void SetMinZoomPreference(float minZoomPreference)
         {
