@@ -79,6 +79,7 @@ namespace MapCheck.Droid.Activitys
         private RecyclerView photoAfterRecyclerView;
         private RecyclerView photoBeforeRecyclerView;
         private string intentIssueSubject;
+        private LocationReceiver receiver;
 
         private const string blueContainerRemovalRu = "Вывоз мусора с раздельным сбором";
         private const string greyContainerRemovalRu = "Вывоз несортируемых отходов";
@@ -163,7 +164,7 @@ namespace MapCheck.Droid.Activitys
             // and only a toast is shown.
             if (intentIssueId != 0 && !string.IsNullOrEmpty(intentIssueSubject))
             {
-                LocationReceiver receiver = new LocationReceiver();
+                receiver = new LocationReceiver();
                 receiver.GpsEnabledChanged += Receiver_GpsEnabledChanged; 
                 // Location is retried whenever location providers are switched, so turning GPS on
                 // after opening the screen still fills the coordinates.
@@ -176,6 +177,13 @@ namespace MapCheck.Droid.Activitys
             MainActivity.GetToast(this, "Ошибка передачи объекта");
 
 
+        }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            if (receiver != null)
+                UnregisterReceiver(receiver);
         }
 
         private void InitDataViews(int id)
@@ -446,7 +454,7 @@ namespace MapCheck.Droid.Activitys
                             }
                             catch
                             {
-
+                                MainActivity.GetToast(this, "Не удалось загрузить фото, попробуйте позже");
                             }
                             finally
                             {
@@ -559,6 +567,10 @@ namespace MapCheck.Droid.Activitys
                             MainActivity.GetToast(this, "Изменения успешно внесены");
                             OnBackPressed();
                         }
+                        else
+                        {
+                            MainActivity.GetToast(this, "Ошибка сервера");
+                        }
                     }
                     else
                     {
@@ -613,7 +625,7 @@ namespace MapCheck.Droid.Activitys
             }
             catch
             {
-
+                MainActivity.GetToast(this, "Не удалось сохранить изменения");
             }
             finally
             {

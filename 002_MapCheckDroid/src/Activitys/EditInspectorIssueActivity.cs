@@ -67,6 +67,7 @@ namespace MapCheck.Droid.Activitys
         private List<string> listYesNo = new List<string> {NotVariables,"Да", "Нет" };
         List<string> itemsSlidePhoto = new List<string>();
         private List<UploadModel> uploadsPhotos = new List<UploadModel>();
+        LocationReceiver receiver;
         PhotoRecyclerAdapter adapterPhoto;
         ArrayAdapter<string> adapterFencing;
         ArrayAdapter<string> adapterHardCoating;
@@ -165,7 +166,7 @@ namespace MapCheck.Droid.Activitys
             spSchedule.ItemSelected += MaterialSpinner_ItemSelected;
            
             FindViewById<Button>(Resource.Id.UpdateIssue_Button).Click += EditIssue_Button_Click;
-            var receiver = new LocationReceiver();
+            receiver = new LocationReceiver();
             receiver.GpsEnabledChanged += Receiver_GpsEnabledChanged;
             RegisterReceiver(receiver, new IntentFilter("android.location.PROVIDERS_CHANGED"));
 
@@ -173,6 +174,12 @@ namespace MapCheck.Droid.Activitys
             // gets the "added" label.
             var id = Intent.GetIntExtra("IntentItemId", 0);
             InitDataViews(id);
+        }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            UnregisterReceiver(receiver);
         }
 
         async void InitDataViews(int id)
@@ -191,6 +198,8 @@ namespace MapCheck.Droid.Activitys
                     }
                     else
                     {
+                        // Without the record there is nothing to edit, so the screen closes.
+                        this.OnBackPressed();
                         MainActivity.GetToast(this, "Нет интернет соединения. Подключитесь к стабильному интернет соединению и включите оффлайн режим");
                         return;
                     }
@@ -305,6 +314,9 @@ namespace MapCheck.Droid.Activitys
             }
             catch
             {
+                // A record that cannot be shown whole is not offered for editing.
+                this.OnBackPressed();
+                MainActivity.GetToast(this, "Не удалось получить проект");
                 return;
             }
             finally
@@ -421,7 +433,11 @@ namespace MapCheck.Droid.Activitys
                 //update images
                 if (uploadsPhotos.Count > 0)
                 {
-                    Issue.IssueAttachments.Uploads = uploadsPhotos;
+                    // New photos join those still queued from an earlier edit, which keep their
+                    // tokens, so none of them is lost.
+                    var queued = await SplashScreen.Database.UpdatedIssues.GetByIdAsync(Issue.IssueAttachments.Id);
+                    var pending = queued == null ? null : JsonConvert.DeserializeObject<IssueAttachmentsModel>(queued.Json).IssueAttachments.Uploads;
+                    Issue.IssueAttachments.Uploads = pending == null ? uploadsPhotos : pending.Concat(uploadsPhotos).ToList();
                 }
                 //updateadress
                 Issue.IssueAttachments.Subject = adress;
@@ -524,6 +540,7 @@ namespace MapCheck.Droid.Activitys
             }
             catch
             {
+                MainActivity.GetToast(this, "Не удалось сохранить изменения");
                 return;
             }
             finally

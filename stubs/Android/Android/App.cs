@@ -49,6 +49,15 @@ namespace Android.App
         {
         }
 
+        protected virtual void OnDestroy()
+        {
+        }
+
+        public bool IsFinishing
+        {
+            get { return Finishing; }
+        }
+
         public virtual void SetContentView(int layoutResID)
         {
             Content = new Android.Widget.FrameLayout(this);
@@ -118,6 +127,7 @@ namespace Android.App
                     Host.Activities.Remove(this);
                 lock (Dialog.Open)
                     Dialog.Open.RemoveAll(d => d.Owner == this);
+                OnDestroy();
                 if (wasTop && Host.Top != null && !Host.AtHome)
                     Host.Top.PerformResume();
             });

@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using MapCheck.Core.Framework.Api;
+using MapCheck.Core.Framework.Api.Models;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace MapCheck.Tests.App
@@ -34,6 +36,48 @@ namespace MapCheck.Tests.App
                 var fields = issue.CustomFields.ToDictionary(f => f.Id, f => Convert.ToString(f.Value));
                 Assert.Equal(new[] { "2026-03-15", "5", "6", "54.7405", "55.9543" }, new[] { issue.DueDate, fields[50], fields[21], fields[7], fields[8] });
                 Assert.Single(issue.Attachments);
+            }
+        }
+
+        [Fact]
+        public void SecondOfflineEditWithAPhotoKeepsTheFirstPhotoQueued()
+        {
+            using (var app = new AppSession(location: "54.7405,55.9543,5"))
+            {
+                app.SignIn(ServerFixture.InspectorLogin, ServerFixture.InspectorPassword);
+                SyncTests.Downloaded(app);
+                Environment.SetEnvironmentVariable("DEVICE_OFFLINE", "1");
+                foreach (var photo in new[] { "first.jpg", "second.jpg" })
+                {
+                    Environment.SetEnvironmentVariable("DEVICE_CAMERA", app.Picture(photo));
+                    app.WaitFor("txtViewIssueId TextView \"№: 130\"");
+                    app.Run("click txtViewIssueId");
+                    app.WaitFor("idIssue_Txt TextView \"№: 130\"");
+                    app.Run("click Upload_Photo");
+                    app.Run("click UpdateIssue_Button");
+                    app.WaitFor("activity MainActivity");
+                }
+
+                var queued = JsonConvert.DeserializeObject<IssueAttachmentsModel>(app.Database.UpdatedIssues.GetById(130).Json);
+                Assert.Equal(2, queued.IssueAttachments.Uploads.Count);
+                Environment.SetEnvironmentVariable("DEVICE_OFFLINE", null);
+                app.Run("broadcast SendServices");
+                SyncTests.Until(() => app.Database.UpdatedIssues.GetList().Count == 0, "sending the edit");
+                var api = new ApiClient();
+                api.SetUser(ServerFixture.InspectorLogin, ServerFixture.InspectorPassword);
+                Assert.Equal(2, api.Issue.GetIssueById(130).IssueAttachments.Attachments.Count);
+            }
+        }
+
+        [Fact]
+        public void EditorWithNeitherNetworkNorStoredCopyCloses()
+        {
+            using (var app = new AppSession(offline: true, before: Given.User(ServerFixture.InspectorLogin, ServerFixture.InspectorPassword, 4, false)))
+            {
+                app.WaitFor("activity MainActivity");
+
+                Assert.Contains("Нет интернет соединения", app.Run("start EditInspectorIssueActivity IntentItemId=130"));
+                Assert.Contains("activity MainActivity", app.Run("screen"));
             }
         }
     }
