@@ -184,10 +184,9 @@ namespace MapCheck.Droid.Services
                         }
                     }
 
-                    // Progress uses the index in the full list, so the count can differ from the
-                    // starting notification, which uses the filtered list.
-                    var val = issues.IndexOf(item) + 1;
-                    OnProgress("Отправка обновленных КП", val + " из " + issues.Count, (int)NotificationType.SendIssue, issues.Count, val);
+                    // Progress counts in the filtered list, as the starting notification does.
+                    var val = list.IndexOf(item) + 1;
+                    OnProgress("Отправка обновленных КП", val + " из " + list.Count, (int)NotificationType.SendIssue, list.Count, val);
                 }
             }
         }
@@ -481,7 +480,7 @@ namespace MapCheck.Droid.Services
             {
                 // Scales the photo to the 750 by 500 bounds before JPEG encoding at quality 100,
                 // to limit upload size.
-                var fullsizeImage = BitmapHelper.LoadAndResizeBitmap(path, 750, 500);
+                using var fullsizeImage = BitmapHelper.LoadAndResizeBitmap(path, 750, 500);
                 byte[] bitmapData;
                 using (var stream = new MemoryStream())
                 {

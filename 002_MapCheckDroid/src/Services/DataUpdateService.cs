@@ -73,9 +73,8 @@ namespace MapCheck.Droid.Services
                 time = IsInternet ? new DateTime(timeSend.Year, timeSend.Month, timeSend.Day, 2, 0, 0) : DateTime.Now.AddMinutes(10);
             else
             {
-                // Compares only the day of the year, so the same date in another year counts as
-                // today.
-                if (date.Value.DayOfYear == DateTime.Now.DayOfYear)
+                // Compares the calendar date, year included.
+                if (date.Value.Date == DateTime.Now.Date)
                     time = new DateTime(timeSend.Year, timeSend.Month, timeSend.Day, 2, 0, 0);
                 else
                     time = IsInternet ? new DateTime(timeSend.Year, timeSend.Month, timeSend.Day, 2, 0, 0) : DateTime.Now.AddMinutes(10);
@@ -121,9 +120,6 @@ namespace MapCheck.Droid.Services
         private void SetData(int userId)
         {
             SendStartNotification("Получение КП", "Начато", "ACTION_NOTIFICATION");
-            // Projects are cleared before downloading, so a failed download leaves the table
-            // empty.
-            Database.Project.RemoveAll();
             SetProjects(userId);
             SetIssues(userId);
         }
@@ -150,22 +146,28 @@ namespace MapCheck.Droid.Services
                         result.AddRange(issuesRequest.Issues);
                         page++;
                         response = 0;
+                        // An empty page, as for a user with no issues, ends the paging.
+                        if (issuesRequest.Issues.Count == 0)
+                            break;
                     }
                     else
                         response++;
-
-                    // Gives up after ten failed responses in a row; a success resets the counter.
-                    // Exceptions are not counted, so repeated exceptions can loop without end.
-                    if (response == 10)
-                    {
-                        SendStartNotification("Получение КП", "Проблемы с сервером, принудительно совершите синхронизацию позже", "ACTION_NOTIFICATION");
-                        break;
-                    }
                 }
-                catch { }
+                catch
+                {
+                    response++;
+                }
 
-                // -1 when nothing was fetched keeps the loop going while the server total is 0 or
-                // more, until results or ten failures.
+                // Gives up after ten failed responses or exceptions in a row; a success resets the
+                // counter.
+                if (response == 10)
+                {
+                    SendStartNotification("Получение КП", "Проблемы с сервером, принудительно совершите синхронизацию позже", "ACTION_NOTIFICATION");
+                    break;
+                }
+
+                // -1 while nothing was fetched keeps the loop going after failures, until results
+                // or ten failures.
                 metaCount = result.Count == 0 ? -1 : result.Count;
             } while (issues > metaCount);
 
@@ -230,15 +232,17 @@ namespace MapCheck.Droid.Services
         {
             SendStartNotification("Получение проектов", "Начато", "ACTION_NOTIFICATION");
             var projects = GetAllProjects();
+            // The stored projects are replaced only by a download that brought projects, so a
+            // failed one keeps them.
+            if (projects.Count > 0)
+                Database.Project.RemoveAll();
 
             foreach (var item in projects)
             {
                 if (projects.IndexOf(item) == 0)
                     OnProgress("Получение проектов", "0 из " + projects.Count, (int)NotificationType.SendIssue, projects.Count, 0);
 
-                // The insert is not awaited, so writes may still be running when issues are
-                // loaded.
-                Database.Project.InsertOrReplaceAsync(new Project()
+                Database.Project.InsertOrReplace(new Project()
                 {
                     Id = item.Id,
                     UserId = userId,
@@ -257,14 +261,19 @@ namespace MapCheck.Droid.Services
             int metaCount = 0;
             do
             {
-                // Offset-based paging, 25 per request; a non-OK response repeats the same request
-                // with no limit.
+                // Offset-based paging, 25 per request.
                 var response = ApiClient.Project.GetProgects(list.Count, 25);
                 if (response.StatusCod == System.Net.HttpStatusCode.OK)
                 {
                     metaCount = response.Count;
                     list.AddRange(response.Progects);
                 }
+                // A failed page gives no projects, so the stored ones stay; an empty page ends the
+                // paging whatever total the server reports.
+                if (response.StatusCod != System.Net.HttpStatusCode.OK)
+                    return new List<ProjectModel>();
+                if (response.Progects.Count == 0)
+                    break;
             }
             while (metaCount > list.Count);
 

@@ -257,7 +257,7 @@ namespace MapCheck.Droid.Services
         {
             try
             {
-                var b = BitmapHelper.LoadAndResizeBitmap(path, 750, 500);
+                using var b = BitmapHelper.LoadAndResizeBitmap(path, 750, 500);
                 byte[] bytes;
                 using (MemoryStream stream = new MemoryStream())
                 {

@@ -269,7 +269,7 @@ namespace MapCheck.Droid.Services {
 			try {
 				// The photo is resized with 750 and 500 and JPEG-compressed at quality 75 before
 				// upload.
-				var photoResize = BitmapHelper.LoadAndResizeBitmap(path, 750, 500);
+				using var photoResize = BitmapHelper.LoadAndResizeBitmap(path, 750, 500);
 
 				byte[] bitmapData;
 
