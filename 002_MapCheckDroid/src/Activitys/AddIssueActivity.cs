@@ -200,8 +200,8 @@ namespace MapCheck.Droid.Activitys
         {
             try
             {
-                // This throws while either position is still null. The empty catch swallows that,
-                // so the loading layout is shown without a distance check.
+                // This throws while either position is still null; then the user cannot go on
+                // until both are known.
                 Distance = GetDistance(new Location(UserPosition.Latitude, UserPosition.Longitude), new Location(ConteinerPosition.Latitude, ConteinerPosition.Longitude));
                 // The same 150 m limit as ChangePosition. The user must be within it of the marked
                 // site to go on.
@@ -211,7 +211,11 @@ namespace MapCheck.Droid.Activitys
                     return;
                 }
             }
-            catch { }
+            catch
+            {
+                MainActivity.GetToast(this, "Не удалось получить Ваше местоположение");
+                return;
+            }
             FindViewById<LinearLayout>(Resource.Id.layoutLoading).Visibility = ViewStates.Visible;
             FindViewById<RelativeLayout>(Resource.Id.layoutApp).Visibility = ViewStates.Gone;
         }
@@ -259,16 +263,14 @@ namespace MapCheck.Droid.Activitys
                 }
 
                 // The project list is empty when the app is online with no stored settings date
-                // and no internet. In that case spGoMr gets no adapter and keeps whatever the
-                // layout gives it.
-                if (issueProjects != null && issueProjects.Progects.Count > 0)
+                // and no internet, or missing when the server's reply failed. In that case spGoMr
+                // gets no adapter and keeps whatever the layout gives it.
+                if (issueProjects?.Progects?.Count > 0)
                 {
                     foreach (var item in issueProjects.Progects)
                     {
-                        // Only projects that define custom field 18 appear in spGoMr. A project
-                        // without CustomFields throws here and lands in the outer catch, so the
-                        // other spinners never get their adapters.
-                        if (item.CustomFields.FirstOrDefault(e => e.Id == 18) != null)
+                        // Only projects that define custom field 18 appear in spGoMr.
+                        if (item.CustomFields?.FirstOrDefault(e => e.Id == 18) != null)
                         {
                             listGoMr.Add(item.Name);
                         }
@@ -508,12 +510,13 @@ namespace MapCheck.Droid.Activitys
                 OneIssueSendService.EnqueueWork(this, ontent);
 
                 // Leaves the screen only after the local save and the enqueue both succeed. On an
-                // exception the user stays on the form.
+                // exception the user stays on the form and is told.
                 OnBackPressed();
             }
             catch (Exception ex)
             {
                 var message = ex.Message;
+                MainActivity.GetToast(this, "Не удалось сохранить изменения");
             }
             finally
             {

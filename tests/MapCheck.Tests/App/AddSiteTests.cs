@@ -44,6 +44,22 @@ namespace MapCheck.Tests.App
         }
 
         [Fact]
+        public void FormOffersItsChoicesWhenTheProjectsCannotBeRead()
+        {
+            using (var app = new AppSession(location: "54.7232,55.9288,5", before: Given.User(ServerFixture.InspectorLogin, ServerFixture.InspectorPassword, 4)))
+            {
+                app.WaitFor("activity MainActivity");
+                // Nothing listens there: the projects' request fails as on a lost connection.
+                Environment.SetEnvironmentVariable("MAPCHECK_SERVER", "http://127.0.0.1:9");
+                app.Run("menu add");
+                app.WaitFor("activity AddIssueActivity");
+                app.Run("click btnYes");
+
+                app.WaitFor("spSchedule MaterialSpinner \"Не выбрано\" items: \"Не выбрано\", \"Да\", \"Нет\"");
+            }
+        }
+
+        [Fact]
         public void SiteMustBeWithin150MetresOfTheUser()
         {
             using (var app = new AppSession(location: "54.7232,55.9288,5", before: Given.User(ServerFixture.InspectorLogin, ServerFixture.InspectorPassword, 4)))
