@@ -133,23 +133,28 @@ namespace MapCheck.Droid.Fragments
 
                 var issue = await SplashScreen.Database.Issue.GetByIdAsync(chekupBarrierModel.IssueId);
 
-                var issueModel = JsonConvert.DeserializeObject<IssueModel>(issue.Json);
-                issueModel.LastCheckupTime = DateTime.UtcNow.ToString("dd.MM.yyyy HH:mm:ss");
-
-                // The issue row is rebuilt field by field; any column not copied here is reset to
-                // its default by the replace.
-                await SplashScreen.Database.Issue.InsertOrReplaceAsync(new Issue
+                // The site's last-check time is refreshed only when the site is stored, as it is
+                // not before the full download; the checkup is queued either way.
+                if (issue != null)
                 {
-                    Id = issue.Id,
-                    UserId = issue.UserId,
-                    SubjectLower = issue.SubjectLower,
-                    Json = JsonConvert.SerializeObject(issueModel),
-                    AddedId = issue.AddedId,
-                    StatusId = issue.StatusId,
-                    IsUpdate = issue.IsUpdate,
-                    LastCheckupDate = DateTime.UtcNow,
-                    VisibleType = 0
-                });
+                    var issueModel = JsonConvert.DeserializeObject<IssueModel>(issue.Json);
+                    issueModel.LastCheckupTime = DateTime.UtcNow.ToString("dd.MM.yyyy HH:mm:ss");
+
+                    // The issue row is rebuilt field by field; any column not copied here is reset to
+                    // its default by the replace.
+                    await SplashScreen.Database.Issue.InsertOrReplaceAsync(new Issue
+                    {
+                        Id = issue.Id,
+                        UserId = issue.UserId,
+                        SubjectLower = issue.SubjectLower,
+                        Json = JsonConvert.SerializeObject(issueModel),
+                        AddedId = issue.AddedId,
+                        StatusId = issue.StatusId,
+                        IsUpdate = issue.IsUpdate,
+                        LastCheckupDate = DateTime.UtcNow,
+                        VisibleType = 0
+                    });
+                }
 
                 MainActivity.GetToast(Activity, "Изменения успешно сохранены");
 
@@ -160,14 +165,15 @@ namespace MapCheck.Droid.Fragments
                 global::Android.Content.Intent serviceIntent = new global::Android.Content.Intent(Activity, typeof(MapCheck.Droid.Services.OneCheckupSendService));
                 serviceIntent.PutExtra("IntentChecupId", checkupId);
                 serviceIntent.PutExtra("IntentChecupSubject", subject);
-                // Queuing only runs if every step above succeeded; an exception skips it and is
-                // reported to App Center without a message to the user.
+                // Queuing only runs if every step above succeeded; an exception skips it, is
+                // reported to App Center and shown to the user.
                 MapCheck.Droid.Services.OneCheckupSendService.EnqueueWork(Activity, serviceIntent);
 
             }
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                MainActivity.GetToast(Activity, ex.Message);
             }
             finally
             {
@@ -247,8 +253,7 @@ namespace MapCheck.Droid.Fragments
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
-                // Failures here are both reported and shown, unlike the save path which only
-                // reports them.
+                // Failures here are both reported and shown, as on the save path.
                 MainActivity.GetToast(Activity, ex.Message);
             }
         }
