@@ -101,9 +101,14 @@ namespace MapCheck.Droid.Activitys
                             CheckPermissionLocation();
                         });
                 }
-                catch
+                catch (Exception ex)
                 {
-                    SetMyPosition();
+                    // A lookup that fails, as on a timeout without a fix, is tried again a second
+                    // later while the screen is open.
+                    Crashes.TrackError(ex);
+                    await Task.Delay(1000);
+                    if (!IsFinishing)
+                        SetMyPosition();
                 }
             });
         }

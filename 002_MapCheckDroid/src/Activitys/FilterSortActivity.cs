@@ -165,8 +165,8 @@ namespace MapCheck.Droid.Activitys
                 var totalCount = 0;
 
                 // Pages of 25 are requested with the number already collected as the offset, for
-                // example 0, 25, 50 until 60 of 60 are held. A non-OK reply leaves totalCount
-                // unchanged, so the same offset is asked again.
+                // example 0, 25, 50 until 60 of 60 are held. A failed or empty page ends the
+                // paging with the projects collected so far.
                 do
                 {
                     var data = await SplashScreen.ApiClient.Project.GetProgectsAsync(result.Count, 25);
@@ -177,6 +177,9 @@ namespace MapCheck.Droid.Activitys
 
                         result.AddRange(data.Progects);
                     }
+
+                    if (data.StatusCod != System.Net.HttpStatusCode.OK || data.Progects.Count == 0)
+                        break;
 
                 } while (totalCount > result.Count);
 

@@ -35,6 +35,11 @@ namespace MapCheck.Droid.Fragments
     {
         private PaginationModel pagination;
         private bool isLoding = false;
+        /// <summary>
+        /// Counts fresh loads (page 1), so a page that was loading when a fresh load started is
+        /// dropped.
+        /// </summary>
+        private int freshLoads;
         private const int limit = 25;
         private string filter;
         /// <summary>
@@ -115,7 +120,9 @@ namespace MapCheck.Droid.Fragments
             if (pagination.PageNumber == 1)
             {
                 this.adapter.ClearItems();
+                freshLoads++;
             }
+            var load = freshLoads;
             this.txtMessage.Text = string.Empty;
 
             // The fetch runs on a worker thread, and every view update inside is posted back with
@@ -153,8 +160,10 @@ namespace MapCheck.Droid.Fragments
                             }
 
                             // The paginator is kept even when the status is not OK, since OnScroll
-                            // compares the next page number with its PageCount.
-                            this.pagination = obj.Paginator;
+                            // compares the next page number with its PageCount; a dropped page
+                            // leaves the fresh load's.
+                            if (load == freshLoads)
+                                this.pagination = obj.Paginator;
                         }
                         else
                         {
@@ -185,6 +194,8 @@ namespace MapCheck.Droid.Fragments
 
                     this.Activity.RunOnUiThread(() =>
                     {
+                        if (load != freshLoads)
+                            return;
                         if (pagination.PageNumber == 1 && items.Count == 0)
                         {
                             this.txtMessage.Text = "Не найдено";

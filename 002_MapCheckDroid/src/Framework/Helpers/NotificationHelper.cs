@@ -16,12 +16,12 @@ namespace MapCheck.Droid.Framework.Helpers
 
         public NotificationHelper(Context context) : base(context)
         {
-            // Channels are created only from API level 27 up. Creating an existing channel again
+            // Channels exist from API level 26 (Android 8.0) up. Creating an existing channel again
             // leaves its settings as they were, so each new helper can make this call.
-            if ((int)Build.VERSION.SdkInt >= 27)
+            if ((int)Build.VERSION.SdkInt >= 26)
             {
                 var channel = new NotificationChannel(WAVE_CHANNEL, "default_channel",NotificationImportance.Default);
-                channel.LightColor = Resource.Color.colorWhite;
+                channel.LightColor = ContextCompat.GetColor(context, Resource.Color.colorWhite);
                 channel.LockscreenVisibility = NotificationVisibility.Private;
 
                 GetNotificationManager().CreateNotificationChannel(channel);

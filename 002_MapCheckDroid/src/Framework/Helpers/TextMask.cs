@@ -1,12 +1,13 @@
 using System;
+using System.Linq;
 using Android.Text;
 using Android.Widget;
 
 namespace MapCheck.Droid.Framework.Helpers
 {
     /// <summary>
-    /// Formats text while it is typed. Each '#' in the mask takes the next character of the field's
-    /// text by position from index 0; every other mask character is inserted literally.
+    /// Formats text while it is typed. Each '#' in the mask takes the next character typed; every
+    /// other mask character is inserted literally.
     /// </summary>
     public class TextMask: Java.Lang.Object, ITextWatcher, INoCopySpan
     {
@@ -47,6 +48,9 @@ namespace MapCheck.Droid.Framework.Helpers
             }
 
             int index = 0;
+            // Literals the mask put into the text before are not input: only what stands at '#'
+            // places, or past the text as it was, is read.
+            var input = new string(phone.Where((c, i) => i >= _old.Length || i >= _mask.Length || _mask[i] == '#').ToArray());
 
             foreach (char m in _mask.ToCharArray())
             {
@@ -72,9 +76,9 @@ namespace MapCheck.Droid.Framework.Helpers
 
                 try
                 {
-                    if (phone.Length > 0)
+                    if (input.Length > 0)
                     {
-                        str += phone[index].ToString();
+                        str += input[index].ToString();
                     }
                 }
                 catch

@@ -65,7 +65,7 @@ namespace MapCheck.Droid.Views.ImageViewer {
             var distanceX = curX - lastTouchX;
             var distanceY = curY - lastTouchY;
 
-            if (curX == lastTouchX && lastAction == (int)e.Action) {
+            if (curX == lastTouchX && curY == lastTouchY && lastAction == (int)e.Action) {
                 return false;
             }
 
