@@ -154,6 +154,7 @@ namespace MapCheck.Droid.Activitys
             catch 
             {
                 loadingLayout.Visibility = ViewStates.Gone;
+                MainActivity.GetToast(this, "Ошибка сервера");
             }
             finally
             {

@@ -449,7 +449,8 @@ namespace MapCheck.Droid.Activitys
                     // newText is captured per keystroke; an empty query still runs the search
                     // after the delay, which clears the results.
                     issuesFragment.SearchItems(newText.ToLower());
-                    timer.Stop();
+                    // Stops this timer only; a newer one started meanwhile keeps running.
+                    ((Timer)sender).Stop();
                 };
                 timer.Start();
             }

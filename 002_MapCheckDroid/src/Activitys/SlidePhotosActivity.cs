@@ -78,6 +78,12 @@ namespace MapCheck.Droid.Activitys
             timer.Elapsed += async (sender,e) => { await HandleTimer(); }; timer.Start();
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            timer.Dispose();
+        }
+
         void AnimateDimmingOnEntry()
         {
             // Mutate gives this screen its own drawable, so changing alpha does not change other

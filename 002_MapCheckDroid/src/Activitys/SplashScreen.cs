@@ -114,7 +114,7 @@ namespace MapCheck.Droid.Activitys
         /// Keeps the static User and the ApiClient credentials in step with any change stored
         /// through the user table.
         /// </summary>
-        private void Database_UserChanged(object sender, User user)
+        private static void Database_UserChanged(object sender, User user)
         {
             User = user;
         }

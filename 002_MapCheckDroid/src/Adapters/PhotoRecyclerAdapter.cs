@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using System.Text.RegularExpressions;
 using Android.Support.V7.Widget;
 using Android.Views;
 using MapCheck.Core.Framework.Api.Models;
@@ -52,8 +53,8 @@ namespace MapCheck.Droid.Adapters
             }
             else if (url.Contains("http"))
             {
-                // Every "http" in the URL becomes "https", not just the scheme.
-                var img = url.Replace("http", "https");
+                // Only the first "http", the scheme, becomes "https".
+                var img = new Regex("http").Replace(url, "https", 1);
                 photoHolder.imgPhoto.SetUrlDrawable(img, Resource.Drawable.ic_image_broken, SplashScreen.User.Login, SplashScreen.User.Password);
             }
             else

@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
+using Microsoft.AppCenter.Crashes;
 using Plugin.Media;
 using Android.Content;
 using Android.Views;
@@ -60,7 +62,8 @@ namespace MapCheck.Droid.Adapters
                 }
                 else if (item.Contains(contain))
                 {
-                    var url = item.Replace(contain, httpsContain);
+                    // Only the first "http", the scheme, becomes "https".
+                    var url = new Regex(contain).Replace(item, httpsContain, 1);
                     imageView.SetUrlDrawable(url, SplashScreen.User.Login, SplashScreen.User.Password);
                 }
                 else
@@ -78,9 +81,9 @@ namespace MapCheck.Droid.Adapters
 
                 ((ViewPager)container).AddView(layout, 0);
             }
-            catch
+            catch (Exception ex)
             {
-
+                Crashes.TrackError(ex);
             }
 
             // The layout is returned even when setup throws, so the pager still gets one object

@@ -23,7 +23,7 @@ namespace MapCheck.Droid.Framework.Helpers
                 return null;
             }
             Android.Net.Uri uri = FileProvider.GetUriForFile(context.ApplicationContext, fileProvider, new Java.IO.File(filePath));
-            Stream stream1 = context.ContentResolver.OpenInputStream(uri);
+            using Stream stream1 = context.ContentResolver.OpenInputStream(uri);
             
             byte[] bytes;
             using (MemoryStream stream = new MemoryStream())
@@ -93,7 +93,7 @@ namespace MapCheck.Droid.Framework.Helpers
         public static byte[] GetByteArrayByFilePath(Activity context, string filePath, string fileProvider)
         {
             Android.Net.Uri uri = FileProvider.GetUriForFile(context.ApplicationContext, fileProvider, new Java.IO.File(filePath));
-            Stream stream1 = context.ContentResolver.OpenInputStream(uri);
+            using Stream stream1 = context.ContentResolver.OpenInputStream(uri);
             byte[] bytes;
             using (MemoryStream stream = new MemoryStream())
             {
