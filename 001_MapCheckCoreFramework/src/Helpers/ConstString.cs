@@ -36,12 +36,12 @@ namespace MapCheck.Core.Framework.Helpers
         /// Suffix added to every API message below except the network one, which asks the user to
         /// reconnect instead.
         /// </summary>
-        private const string СontactTechnicalSupport = ", обратитесь в тех. поддержку.";
-        public const string ApiMessageNotDeserialize = "Не удалось десериализовать тело ответа" + СontactTechnicalSupport;
-        public const string ApiMessageInternalServerError = "Внутренняя ошибка сервера" + СontactTechnicalSupport;
-        public const string ApiMessageBadRequest = "Недействительный синтаксис запроса" + СontactTechnicalSupport;
-        public const string ApiMessageNotFound = "Cервер не может найти данные согласно запросу" + СontactTechnicalSupport;
-        public const string ApiMessageUnauthorized = "Не действительные учетные данные (логин и/или пароль)" + СontactTechnicalSupport;
+        private const string ContactTechnicalSupport = ", обратитесь в тех. поддержку.";
+        public const string ApiMessageNotDeserialize = "Не удалось десериализовать тело ответа" + ContactTechnicalSupport;
+        public const string ApiMessageInternalServerError = "Внутренняя ошибка сервера" + ContactTechnicalSupport;
+        public const string ApiMessageBadRequest = "Недействительный синтаксис запроса" + ContactTechnicalSupport;
+        public const string ApiMessageNotFound = "Cервер не может найти данные согласно запросу" + ContactTechnicalSupport;
+        public const string ApiMessageUnauthorized = "Не действительные учетные данные (логин и/или пароль)" + ContactTechnicalSupport;
         /// <summary>
         /// Used for status codes that none of the other messages cover.
         /// </summary>
