@@ -1,4 +1,5 @@
 using MapCheck.Core.Framework.DomainModel;
+using MapCheck.Core.Framework.Enums;
 using MapCheck.Core.Framework.Helpers;
 using MapCheck.Core.Framework.Helpers.Models;
 using System.Collections.Generic;
@@ -121,9 +122,9 @@ namespace MapCheck.Core.Framework.Database.DAL.Classes
             // Offline edits are rows with a negative id (created locally) or rows flagged as
             // updated.
             query += isEditOffline ? " AND (Id < 0 OR IsUpdate = true)" : string.Empty;
-            // Role 8 always sorts by last checkup date, whatever sort is passed; any other
-            // non-empty sort gives newest id first.
-            if (userRole == 8)
+            // The contractor role always sorts by last checkup date, whatever sort is passed; any
+            // other non-empty sort gives newest id first.
+            if (userRole == (int)Role.Contractor)
             {
                 query += " ORDER BY LastCheckupDate";
             }
@@ -152,13 +153,13 @@ namespace MapCheck.Core.Framework.Database.DAL.Classes
         }
 
         /// <summary>
-        /// Reads all visible issues (VisibleType 0) for the user with no paging, using the same
-        /// filters as GetList plus an assignee filter.
+        /// Reads all visible issues (VisibleType.Visible) for the user with no paging, using the
+        /// same filters as GetList plus an assignee filter.
         /// </summary>
         public List<Issue> GetListAll(int userId, int statusId, string filter = null, string sort = null, string projectName = null, bool isEditOffline = false, string filtesAssignTo = null, int userRole = 0, string filerExport = null, LatLonModel model = null)
         {
             List<Issue> list;
-            var query = "SELECT * FROM Issue WHERE UserId == " + userId + " AND VisibleType = " + 0;
+            var query = "SELECT * FROM Issue WHERE UserId == " + userId + " AND VisibleType = " + (int)VisibleType.Visible;
             var args = new List<object>();
             bool isNum = IsDigitsOnly(filter);
             if (!string.IsNullOrEmpty(filter))
@@ -229,11 +230,11 @@ namespace MapCheck.Core.Framework.Database.DAL.Classes
                         foreach (var item in filterList)
                         {
                             var obj = Newtonsoft.Json.JsonConvert.DeserializeObject<Api.Models.IssueModel>(item.Json);
-                            // Custom fields 33 and 34 are read as latitude and longitude in
+                            // The Lat and Lon custom fields are read as latitude and longitude in
                             // invariant culture, so a dot is the decimal mark. An issue without
                             // both of them has no distance and goes to the end of the list.
-                            var lat = obj.CustomFields?.FirstOrDefault(a => a.Id == 33)?.Value?.ToString();
-                            var lon = obj.CustomFields?.FirstOrDefault(a => a.Id == 34)?.Value?.ToString();
+                            var lat = obj.CustomFields?.FirstOrDefault(a => a.Id == (int)CustomFields.Lat)?.Value?.ToString();
+                            var lon = obj.CustomFields?.FirstOrDefault(a => a.Id == (int)CustomFields.Lon)?.Value?.ToString();
                             if (string.IsNullOrEmpty(lat) || string.IsNullOrEmpty(lon))
                             {
                                 item.Distance = double.MaxValue;
@@ -283,45 +284,45 @@ namespace MapCheck.Core.Framework.Database.DAL.Classes
         /// </summary>
         public int GetCountByStatus(int userId, int statusId, string filter = null, string project = null, string filterExport = null, string filtesAssignTo = null, bool isEditOffline = false)
         {
-            string queryForDist = "SELECT * FROM Issue WHERE UserId == " + userId;
+            string query = "SELECT * FROM Issue WHERE UserId == " + userId;
             var args = new List<object>();
             bool isNum = IsDigitsOnly(filter);
             if (!string.IsNullOrEmpty(filter))
             {
                 if (isNum)
                 {
-                    queryForDist += " AND Id = ?";
+                    query += " AND Id = ?";
                     args.Add(filter);
                 }
                 else
                 {
-                    queryForDist += " AND SubjectLower LIKE ?";
+                    query += " AND SubjectLower LIKE ?";
                     args.Add("%" + filter.ToLower() + "%");
                 }
             }
 
             if (!string.IsNullOrEmpty(project))
             {
-                queryForDist += " AND Json LIKE ?";
+                query += " AND Json LIKE ?";
                 args.Add("%" + project + "%");
             }
 
             if (!string.IsNullOrEmpty(filterExport))
             {
-                queryForDist += " AND Json LIKE ?";
+                query += " AND Json LIKE ?";
                 args.Add("%\"to_remove_today\":" + filterExport + "%");
             }
 
             if (!string.IsNullOrEmpty(filtesAssignTo))
             {
-                queryForDist += " AND Json LIKE ?";
+                query += " AND Json LIKE ?";
                 args.Add("%\"assigned_to\":{\"id\":" + filtesAssignTo + "%");
             }
 
-            queryForDist += isEditOffline ? " AND (Id < 0 OR IsUpdate = true)" : string.Empty;
+            query += isEditOffline ? " AND (Id < 0 OR IsUpdate = true)" : string.Empty;
             using (SQLite.SQLiteConnection conn = Database.GetConnetcion(Path))
             {
-                return conn.Query<Issue>(queryForDist, args.ToArray()).Count;
+                return conn.Query<Issue>(query, args.ToArray()).Count;
             }
         }
 
