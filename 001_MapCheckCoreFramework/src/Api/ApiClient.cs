@@ -14,7 +14,7 @@ namespace MapCheck.Core.Framework.Api
     {
         private const string Http = "https://";
         private const string BaseHost = "tracker.sitecheck.example";
-        public const string BaseUrl = Http + "tracker.sitecheck.example";
+        public const string BaseUrl = Http + BaseHost;
         private static readonly RestClient Client = new RestClient(BaseUrl) { BaseHost = BaseHost };
 
         public string Login { get; private set; }

@@ -85,10 +85,10 @@ namespace MapCheck.Core.Framework.Api.ApiClasses
 
             // Empty or missing content gives InternalServerError above; otherwise the parsed reply
             // keeps the real HTTP status.
-            var login = JsonConvert.DeserializeObject<AddCheckupRps>(responceData.Content);
-            login.StatusCod = responceData.StatusCode;
+            var checkup = JsonConvert.DeserializeObject<AddCheckupRps>(responceData.Content);
+            checkup.StatusCod = responceData.StatusCode;
 
-            return login;
+            return checkup;
         }
 
         /// <summary>
@@ -126,10 +126,10 @@ namespace MapCheck.Core.Framework.Api.ApiClasses
             }
 
             // The reply is parsed as AddCheckupRps, the same shape as a cleanup reply.
-            var login = JsonConvert.DeserializeObject<AddCheckupRps>(responceData.Content);
-            login.StatusCod = responceData.StatusCode;
+            var checkup = JsonConvert.DeserializeObject<AddCheckupRps>(responceData.Content);
+            checkup.StatusCod = responceData.StatusCode;
 
-            return login;
+            return checkup;
         }
 
     }

@@ -111,9 +111,8 @@ namespace MapCheck.Core.Framework.Api.ApiClasses
                 data.StatusCod = res.StatusCode;
                 return data;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                var m = e.Message;
             }
             return new IssueAttachmentsModel { StatusCod = HttpStatusCode.InternalServerError };
         }
