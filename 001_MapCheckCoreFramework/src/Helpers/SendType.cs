@@ -19,8 +19,6 @@ namespace MapCheck.Core.Framework.Helpers
         /// <summary>
         /// Ошибка отправки
         /// </summary>
-        ErrorSend,
-        Sended = Send,
-        Error = ErrorSend
+        ErrorSend
     };
 }

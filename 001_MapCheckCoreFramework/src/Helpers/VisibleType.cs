@@ -6,8 +6,6 @@ namespace MapCheck.Core.Framework.Helpers
     public enum VisibleType
     {
         Visible = 0,
-        Invisible = 1,
-        Show = Visible,
-        Hide = Invisible
+        Invisible = 1
     };
 }

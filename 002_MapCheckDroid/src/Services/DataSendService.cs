@@ -162,22 +162,22 @@ namespace MapCheck.Droid.Services
                             if (rps == System.Net.HttpStatusCode.OK)
                             {
                                 Database.UpdatedIssues.RemoveById(item.Id);
-                                item.SendType = (int)SendType.Sended;
+                                item.SendType = (int)SendType.Send;
                             }
                             else
-                                item.SendType = (int)SendType.Error;
+                                item.SendType = (int)SendType.ErrorSend;
                         }
                         else
-                            item.SendType = (int)SendType.Error;
+                            item.SendType = (int)SendType.ErrorSend;
                     }
                     catch
                     {
-                        item.SendType = (int)SendType.Error;
+                        item.SendType = (int)SendType.ErrorSend;
                     }
                     finally
                     {
                         // A failed send is queued again with its tokens.
-                        if (item.SendType != (int)SendType.Sended)
+                        if (item.SendType != (int)SendType.Send)
                         {
                             item.Json = JsonConvert.SerializeObject(model);
                             Database.UpdatedIssues.InsertOrReplace(item);
@@ -198,7 +198,7 @@ namespace MapCheck.Droid.Services
         {
             var issues = Database.AddIssue.Get();
             // Sent items stay in the table and are excluded here by SendType, not deleted.
-            var list = issues.Where(e => e.SendType != (int)SendType.Sended).ToList();
+            var list = issues.Where(e => e.SendType != (int)SendType.Send).ToList();
 
             foreach (var item in list)
             {
@@ -222,16 +222,16 @@ namespace MapCheck.Droid.Services
                             var rps = ApiClient.Issue.AddNewIssue(model);
 
                             if (rps.StatusCod == System.Net.HttpStatusCode.Created)
-                                item.SendType = (int)SendType.Sended;
+                                item.SendType = (int)SendType.Send;
                             else
-                                item.SendType = (int)SendType.Error;
+                                item.SendType = (int)SendType.ErrorSend;
                         }
                         else
-                            item.SendType = (int)SendType.Error;
+                            item.SendType = (int)SendType.ErrorSend;
                     }
                     catch
                     {
-                        item.SendType = (int)SendType.Error;
+                        item.SendType = (int)SendType.ErrorSend;
                     }
                     finally
                     {
@@ -254,7 +254,7 @@ namespace MapCheck.Droid.Services
             try
             {
                 var addCheckups = Database.AddCheckup.GetList();
-                var list = addCheckups.Where(e => e.SendType != (int)SendType.Sended).ToList();
+                var list = addCheckups.Where(e => e.SendType != (int)SendType.Send).ToList();
 
                 if (list.Count > 0)
                 {
@@ -289,7 +289,7 @@ namespace MapCheck.Droid.Services
 
                 // Counts items marked Sent during this run; the progress bar is set to full either
                 // way.
-                var sendedCount = list.Where(e => e.SendType == (int)SendType.Sended).ToList().Count;
+                var sendedCount = list.Where(e => e.SendType == (int)SendType.Send).ToList().Count;
                 OnProgress("Отправлено чекапов", sendedCount + " из " + list.Count, (int)NotificationType.SendIssue, list.Count, list.Count);
             }
             catch { }
@@ -327,18 +327,18 @@ namespace MapCheck.Droid.Services
                         // The server reporting the checkup as already created counts as sent, so a
                         // retry after a lost response does not fail forever.
                         if (rps.Status == "ok" || (rps.Status == "error" && rps.Error == "checkup_already_created"))
-                            item.SendType = (int)SendType.Sended;
-                        else item.SendType = (int)SendType.Error;
+                            item.SendType = (int)SendType.Send;
+                        else item.SendType = (int)SendType.ErrorSend;
                     }
                     else
-                        item.SendType = (int)SendType.Error;
+                        item.SendType = (int)SendType.ErrorSend;
                 }
                 else
-                    item.SendType = (int)SendType.Error;
+                    item.SendType = (int)SendType.ErrorSend;
             }
             catch
             {
-                item.SendType = (int)SendType.Error;
+                item.SendType = (int)SendType.ErrorSend;
                 // The finally block still saves the item before this return takes effect.
                 return;
             }
@@ -368,18 +368,18 @@ namespace MapCheck.Droid.Services
                     if (rps.StatusCod == System.Net.HttpStatusCode.OK)
                     {
                         if (rps.Status == "ok" || (rps.Status == "error" && rps.Error == "checkup_already_created"))
-                            item.SendType = (int)SendType.Sended;
-                        else item.SendType = (int)SendType.Error;
+                            item.SendType = (int)SendType.Send;
+                        else item.SendType = (int)SendType.ErrorSend;
                     }
                     else
-                        item.SendType = (int)SendType.Error;
+                        item.SendType = (int)SendType.ErrorSend;
                 }
                 else
-                    item.SendType = (int)SendType.Error;
+                    item.SendType = (int)SendType.ErrorSend;
             }
             catch
             {
-                item.SendType = (int)SendType.Error;
+                item.SendType = (int)SendType.ErrorSend;
                 return;
             }
             finally

@@ -173,7 +173,7 @@ namespace MapCheck.Droid.Services
 
             // All issues are hidden first; those saved below become visible again, so issues
             // missing from the server stay hidden.
-            Database.Issue.SetAllVisibleType(VisibleType.Hide);
+            Database.Issue.SetAllVisibleType(VisibleType.Invisible);
             SaveIssueByDb(result, userId);
         }
 
@@ -202,7 +202,7 @@ namespace MapCheck.Droid.Services
                             AddedId = 0,
                             StatusId = item.Status.Id.Value,
                             LastCheckupDate = lastDate,
-                            VisibleType = (int)VisibleType.Show
+                            VisibleType = (int)VisibleType.Visible
                         });
 
                     }
