@@ -71,7 +71,7 @@ namespace MapCheck.Droid.Services
             // immediately.
             var timer = DateTime.Now.AddMinutes(5);
             var ticks = GetTicks(timer);
-            AlarmManagerHelper.SetAlarmNotification<DataReceiver>(context, 101, ticks, "SendServices");
+            AlarmManagerHelper.SetAlarmNotification<DataReceiver>(context, BootReceiver.UPDATE_SEND_DATA_ID, ticks, "SendServices");
             Java.Lang.Class cls = Java.Lang.Class.FromType(typeof(DataSendService));
             EnqueueWork(context, cls, JOB_ID, intent);
 
@@ -96,7 +96,7 @@ namespace MapCheck.Droid.Services
             ApiClient = new ApiClient();
             ApiClient.SetUser(user.Login, user.Password);
 
-            var error = intent.GetIntExtra(2131230748.ToString(), 0);
+            var manualUpload = intent.GetIntExtra(Resource.Id.upload.ToString(), 0);
 
 
             // Offline runs exit before any queue is touched and before the send date is recorded.
@@ -117,7 +117,7 @@ namespace MapCheck.Droid.Services
             Database.Setting.InsertOrReplace("SettingDateSend", DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"));
 
             // A nonzero extra in the intent triggers an immediate data update alarm after sending.
-            if (error != 0)
+            if (manualUpload != 0)
             {
                 AlarmManagerHelper.SetAlarmNotification<DataReceiver>(this, (int)RequestAlarmType.StartConnect, SystemClock.ElapsedRealtime(), "UpdateDataServices");
             }
@@ -131,9 +131,9 @@ namespace MapCheck.Droid.Services
         private void SendUpdateIssue()
         {
             var issues = Database.UpdatedIssues.GetList();
-            // Skips items whose SendType is 1; successfully sent updates are deleted instead of
+            // Skips items whose SendType is Send; successfully sent updates are deleted instead of
             // being marked.
-            var list = issues.Where(e => e.SendType != 1).ToList();
+            var list = issues.Where(e => e.SendType != (int)SendType.Send).ToList();
 
             foreach (var item in list)
             {
@@ -480,11 +480,11 @@ namespace MapCheck.Droid.Services
             {
                 // Scales the photo to the 750 by 500 bounds before JPEG encoding at quality 100,
                 // to limit upload size.
-                using var fullsizeImage = BitmapHelper.LoadAndResizeBitmap(path, 750, 500);
+                using var resizedImage = BitmapHelper.LoadAndResizeBitmap(path, 750, 500);
                 byte[] bitmapData;
                 using (var stream = new MemoryStream())
                 {
-                    fullsizeImage.Compress(Android.Graphics.Bitmap.CompressFormat.Jpeg, 100, stream);
+                    resizedImage.Compress(Android.Graphics.Bitmap.CompressFormat.Jpeg, 100, stream);
                     bitmapData = stream.ToArray();
                     stream.Dispose();
                 }

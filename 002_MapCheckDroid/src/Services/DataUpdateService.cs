@@ -133,7 +133,7 @@ namespace MapCheck.Droid.Services
             var result = new List<IssueModel>();
             int metaCount = 0;
             var issues = 0;
-            var response = 0;
+            var failedRequests = 0;
             SendStartNotification("Получение КП", "Обработка данных...", "ACTION_NOTIFICATION");
             do
             {
@@ -145,22 +145,22 @@ namespace MapCheck.Droid.Services
                         issues = issuesRequest.Paginator.IssuesCount;
                         result.AddRange(issuesRequest.Issues);
                         page++;
-                        response = 0;
+                        failedRequests = 0;
                         // An empty page, as for a user with no issues, ends the paging.
                         if (issuesRequest.Issues.Count == 0)
                             break;
                     }
                     else
-                        response++;
+                        failedRequests++;
                 }
                 catch
                 {
-                    response++;
+                    failedRequests++;
                 }
 
                 // Gives up after ten failed responses or exceptions in a row; a success resets the
                 // counter.
-                if (response == 10)
+                if (failedRequests == 10)
                 {
                     SendStartNotification("Получение КП", "Проблемы с сервером, принудительно совершите синхронизацию позже", "ACTION_NOTIFICATION");
                     break;

@@ -1,6 +1,7 @@
 using MapCheck.Core.Framework.Api;
 using MapCheck.Core.Framework.Api.Models;
 using MapCheck.Core.Framework.Database.DAL;
+using MapCheck.Core.Framework.Helpers;
 using MapCheck.Droid.BroadcastRecevers;
 using MapCheck.Droid.Framework.Helpers;
 using Newtonsoft.Json;
@@ -101,7 +102,7 @@ namespace MapCheck.Droid.Services {
 				}
 
 				// SendType 1 means sent; any other value, including 2, gets the retry message.
-				var status = item.SendType == 1 ? "Отправлен" : "Возникла ошибка отправится при наличии стабильного интернет соединения";
+				var status = item.SendType == (int)SendType.Send ? "Отправлен" : "Возникла ошибка отправится при наличии стабильного интернет соединения";
 				SendStartNotification($"Чекап: {subject}", status, "ACTION_NOTIFICATION");
 			}
 			catch {
@@ -136,18 +137,18 @@ namespace MapCheck.Droid.Services {
 
 					if(result.StatusCod == System.Net.HttpStatusCode.OK &&
 						(result.Status == "ok" || result.Status == "error" && result.Error == "checkup_already_created")) {
-						item.SendType = 1;
+						item.SendType = (int)SendType.Send;
 					}
 					else {
-						item.SendType = 2;
+						item.SendType = (int)SendType.ErrorSend;
 					}
 				}
 				else {
-					item.SendType = 2;
+					item.SendType = (int)SendType.ErrorSend;
 				}
 			}
 			catch {
-				item.SendType = 2;
+				item.SendType = (int)SendType.ErrorSend;
 			}
 			finally {
 				// The JSON is saved in every case, so tokens from uploads that worked are kept and
@@ -173,18 +174,18 @@ namespace MapCheck.Droid.Services {
 
 					if(result.StatusCod == System.Net.HttpStatusCode.OK &&
 						(result.Status == "ok" || result.Status == "error" && result.Error == "checkup_already_created")) {
-						item.SendType = 1;
+						item.SendType = (int)SendType.Send;
 					}
 					else {
-						item.SendType = 2;
+						item.SendType = (int)SendType.ErrorSend;
 					}
 				}
 				else {
-					item.SendType = 2;
+					item.SendType = (int)SendType.ErrorSend;
 				}
 			}
 			catch {
-				item.SendType = 2;
+				item.SendType = (int)SendType.ErrorSend;
 			}
 			finally {
 				item.Json = JsonConvert.SerializeObject(newItem);
@@ -294,7 +295,7 @@ namespace MapCheck.Droid.Services {
 			intent.PutExtra("body", body);
 			// A fixed notification id of 13 is passed, so the start and result notifications share
 			// that id.
-			intent.PutExtra("notification_id", 13);
+			intent.PutExtra("notification_id", NotificationReceiver.NOTIFICATION_CHECKUP);
 
 			SendBroadcast(intent);
 		}

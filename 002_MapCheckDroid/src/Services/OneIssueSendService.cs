@@ -7,6 +7,7 @@ using Android.Support.V4.App;
 using MapCheck.Core.Framework.Api;
 using MapCheck.Core.Framework.Api.Models;
 using MapCheck.Core.Framework.Database.DAL;
+using MapCheck.Core.Framework.Helpers;
 using MapCheck.Droid.BroadcastRecevers;
 using MapCheck.Droid.Framework.Helpers;
 using Newtonsoft.Json;
@@ -113,24 +114,24 @@ namespace MapCheck.Droid.Services
                 if (IsValidePhotos(issueModel.AddIssue.Uploads))
                 {
                     var result = ApiClient.Issue.AddNewIssue(issueModel);
-                    if ((int)result.StatusCod == 201)
+                    if (result.StatusCod == System.Net.HttpStatusCode.Created)
                     {
-                        issue.SendType = 1;
+                        issue.SendType = (int)SendType.Send;
                     }
                     else
                     {
-                        issue.SendType = 2;
+                        issue.SendType = (int)SendType.ErrorSend;
                     }
                 }
                 else
                 {
-                    issue.SendType = 2;
+                    issue.SendType = (int)SendType.ErrorSend;
                 }
             }
 
             catch
             {
-                issue.SendType = 2;
+                issue.SendType = (int)SendType.ErrorSend;
             }
             finally
             {
@@ -140,7 +141,7 @@ namespace MapCheck.Droid.Services
                 Database.AddIssue.Update(issue);
             }
 
-            title = issue.SendType == 1 ? "Отправлен" : "Возникла ошибка отправится при наличии стабильного интернет соединения";
+            title = issue.SendType == (int)SendType.Send ? "Отправлен" : "Возникла ошибка отправится при наличии стабильного интернет соединения";
             SendStartNotification("ПК - " + subject, title, "ACTION_NOTIFICATION");
         }
 
@@ -219,10 +220,10 @@ namespace MapCheck.Droid.Services
                     return string.Empty;
                 }
 
-                var st = GetBytesPhoto(path);
+                var imageBytes = GetBytesPhoto(path);
 
-                var result = ApiClient.Upload.UploadFile(st);
-                if ((int)result.StatusCod == 200 || (int)result.StatusCod == 201)
+                var result = ApiClient.Upload.UploadFile(imageBytes);
+                if (result.StatusCod == System.Net.HttpStatusCode.OK || result.StatusCod == System.Net.HttpStatusCode.Created)
                 {
                     return result.Upload.Token;
                 }

@@ -7,6 +7,7 @@ using Android.Support.V4.App;
 using MapCheck.Core.Framework.Api;
 using MapCheck.Core.Framework.Api.Models;
 using MapCheck.Core.Framework.Database.DAL;
+using MapCheck.Core.Framework.Helpers;
 using MapCheck.Droid.BroadcastRecevers;
 using MapCheck.Droid.Framework.Helpers;
 using Newtonsoft.Json;
@@ -112,52 +113,52 @@ namespace MapCheck.Droid.Services
                         if (IsValidePhotos(issueModel.IssueAttachments.Uploads))
                         {
                             var result = ApiClient.Issue.UpdateObgectInspector(issueModel);
-                            if ((int)result == 200)
+                            if (result == System.Net.HttpStatusCode.OK)
                             {
                                 Database.UpdatedIssues.RemoveById(issue.Id);
-                                issue.SendType = 1;
+                                issue.SendType = (int)SendType.Send;
                             }
                             else
                             {
-                                issue.SendType = 2;
+                                issue.SendType = (int)SendType.ErrorSend;
                             }
                         }
                         else
                         {
-                            issue.SendType = 2;
+                            issue.SendType = (int)SendType.ErrorSend;
                         }
                     }
                     else
                     {
                         var result = ApiClient.Issue.UpdateObgectInspector(issueModel);
-                        if ((int)result == 200)
+                        if (result == System.Net.HttpStatusCode.OK)
                         {
                             Database.UpdatedIssues.RemoveById(issue.Id);
-                            issue.SendType = 1;
+                            issue.SendType = (int)SendType.Send;
                         }
                         else
                         {
-                            issue.SendType = 2;
+                            issue.SendType = (int)SendType.ErrorSend;
                         }
                     }
                 }
 
                 catch
                 {
-                    issue.SendType = 2;
+                    issue.SendType = (int)SendType.ErrorSend;
                 }
                 finally
                 {
                     // A failed send is queued again and keeps its tokens, because uploaded photo
                     // files have already been deleted.
-                    if (issue.SendType != 1)
+                    if (issue.SendType != (int)SendType.Send)
                     {
                         issue.Json = JsonConvert.SerializeObject(issueModel);
                         Database.UpdatedIssues.InsertOrReplace(issue);
                     }
                 }
 
-                title = issue.SendType == 1 ? "Обновлено" : "Возникла ошибка отправится при наличии стабильного интернет соединения";
+                title = issue.SendType == (int)SendType.Send ? "Обновлено" : "Возникла ошибка отправится при наличии стабильного интернет соединения";
                 SendStartNotification("ПК - " + subject, title, "ACTION_NOTIFICATION");
             }
 
@@ -235,10 +236,10 @@ namespace MapCheck.Droid.Services
                     return string.Empty;
                 }
 
-                var st = GetBytesPhoto(path);
+                var imageBytes = GetBytesPhoto(path);
 
-                var result = ApiClient.Upload.UploadFile(st);
-                if ((int)result.StatusCod == 200 || (int)result.StatusCod == 201)
+                var result = ApiClient.Upload.UploadFile(imageBytes);
+                if (result.StatusCod == System.Net.HttpStatusCode.OK || result.StatusCod == System.Net.HttpStatusCode.Created)
                 {
                     return result.Upload.Token;
                 }
