@@ -21,7 +21,7 @@ namespace MapCheck.Droid.Framework.Helpers
             }
             if (isDisPermission || permissionStatus != PermissionStatus.Granted) 
             {
-                var result = await CrossPermissions.Current.RequestPermissionsAsync(new Plugin.Permissions.Abstractions.Permission[] { permission });
+                await CrossPermissions.Current.RequestPermissionsAsync(new Plugin.Permissions.Abstractions.Permission[] { permission });
             }
             return permissionStatus;
         }

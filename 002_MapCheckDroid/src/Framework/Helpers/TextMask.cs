@@ -35,14 +35,14 @@ namespace MapCheck.Droid.Framework.Helpers
 
         public void OnTextChanged(Java.Lang.ICharSequence s, int start, int before, int count)
         {
-            string phone = s.ToString();
+            string text = s.ToString();
             string str = "";
 
             // SetText fires this callback again. The flag makes that second call only record the
             // new text as _old.
             if (_isUpdating)
             {
-                _old = phone;
+                _old = text;
                 _isUpdating = false;
                 return;
             }
@@ -50,25 +50,25 @@ namespace MapCheck.Droid.Framework.Helpers
             int index = 0;
             // Literals the mask put into the text before are not input: only what stands at '#'
             // places, or past the text as it was, is read.
-            var input = new string(phone.Where((c, i) => i >= _old.Length || i >= _mask.Length || _mask[i] == '#').ToArray());
+            var input = new string(text.Where((c, i) => i >= _old.Length || i >= _mask.Length || _mask[i] == '#').ToArray());
 
             foreach (char m in _mask.ToCharArray())
             {
-                if (m != '#' && phone.Length > _old.Length)
+                if (m != '#' && text.Length > _old.Length)
                 {
                     str += m.ToString();
                     continue;
                 }
-                else if (m != '#' && phone.Length < _old.Length)
+                else if (m != '#' && text.Length < _old.Length)
                 {
                     str += m.ToString();
                     continue;
                 }
-                else if (m != '#' && phone.Length == _old.Length)
+                else if (m != '#' && text.Length == _old.Length)
                 {
-                    if (phone.Length > 0)
+                    if (text.Length > 0)
                     {
-                        phone = phone.Substring(0, phone.Length - 1);
+                        text = text.Substring(0, text.Length - 1);
                         str += m.ToString();
                     }
                     continue;
