@@ -128,7 +128,7 @@ namespace MapCheck.Droid.Fragments
                 var checkupId = SplashScreen.Database.AddCheckup.Inser(new AddCheckup
                 {
                     Json = JsonConvert.SerializeObject(chekupBarrierModel),
-                    SendType = 0,
+                    SendType = (int)Core.Framework.Helpers.SendType.NotSend,
                 });
 
                 var issue = await SplashScreen.Database.Issue.GetByIdAsync(chekupBarrierModel.IssueId);
@@ -152,7 +152,7 @@ namespace MapCheck.Droid.Fragments
                         StatusId = issue.StatusId,
                         IsUpdate = issue.IsUpdate,
                         LastCheckupDate = DateTime.UtcNow,
-                        VisibleType = 0
+                        VisibleType = (int)Core.Framework.Helpers.VisibleType.Visible
                     });
                 }
 
@@ -202,11 +202,6 @@ namespace MapCheck.Droid.Fragments
         {
             try
             {
-                var btn = (View)sender;
-                // The tapped view's Tag must hold a boxed int, otherwise the unboxing throws and
-                // the photo is never taken.
-                int type = (int)btn.Tag;
-
                 await Plugin.Media.CrossMedia.Current.Initialize();
 
                 if (!Plugin.Media.CrossMedia.Current.IsCameraAvailable || !Plugin.Media.CrossMedia.Current.IsTakePhotoSupported)

@@ -200,7 +200,7 @@ namespace MapCheck.Droid.Fragments
                 var id = SplashScreen.Database.AddCheckup.Inser(new AddCheckup()
                 {
                     Json = Json.JsonConvert.SerializeObject(addCheckupModel),
-                    SendType = 0
+                    SendType = (int)Core.Framework.Helpers.SendType.NotSend
                 });
 
                 // IssueId was built from the int field a few lines above, so int.Parse here cannot
@@ -232,7 +232,7 @@ namespace MapCheck.Droid.Fragments
                             StatusId = issue.StatusId,
                             IsUpdate = issue.IsUpdate,
                             LastCheckupDate = DateTime.Now,
-                            VisibleType = 0
+                            VisibleType = (int)Core.Framework.Helpers.VisibleType.Visible
                         }
                         );
                 }

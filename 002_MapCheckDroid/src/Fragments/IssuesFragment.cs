@@ -177,7 +177,7 @@ namespace MapCheck.Droid.Fragments
                     {
                         // With no known position an empty LatLonModel is passed, so the local
                         // query still receives a location argument.
-                        var lat = MainActivity.UserPosition == null ? new LatLonModel() : new LatLonModel() { Latitude = MainActivity.UserPosition.Latitude, Longitude = MainActivity.UserPosition.Longitude };
+                        var position = MainActivity.UserPosition == null ? new LatLonModel() : new LatLonModel() { Latitude = MainActivity.UserPosition.Latitude, Longitude = MainActivity.UserPosition.Longitude };
                         var data = await SplashScreen.Database.Issue.GetListAllAsync(
                             SplashScreen.User.Id,
                             statusId,
@@ -188,7 +188,7 @@ namespace MapCheck.Droid.Fragments
                             MainActivity.FilterAssignTo,
                             SplashScreen.User.RoleId,
                             MainActivity.FilterExport,
-                            lat);
+                            position);
                         items = this.SetItemsOffline(data);
                     }
 
@@ -283,7 +283,7 @@ namespace MapCheck.Droid.Fragments
                     intent.PutExtra("IntentIssueSubject", item.Subject);
                     // The comment passed to the checkup editor is the value of custom field 64, or
                     // null when the issue has no such field.
-                    intent.PutExtra("IntentIssueComment", (string)item.CustomFields.FirstOrDefault(v => v.Id == 64)?.Value);
+                    intent.PutExtra("IntentIssueComment", (string)item.CustomFields.FirstOrDefault(v => v.Id == (int)Core.Framework.Enums.CustomFields.Comment)?.Value);
                 }
                 intent.PutExtra("IntentItemId", item.Id);
                 this.Activity.StartActivity(intent);

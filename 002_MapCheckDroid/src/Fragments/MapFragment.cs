@@ -122,7 +122,7 @@ namespace MapCheck.Droid.Fragments
                 // RoleId comes from the signed-in user once the data is stored locally, and from a
                 // successful server response before that; until then it stays 0 and every tap
                 // opens CheckupActivity.
-                if (RoleId == 4)
+                if (RoleId == (int)RoleType.Inspector)
                     intent = new Android.Content.Intent(Activity, typeof(EditInspectorIssueActivity));
                 else
                 {
@@ -177,8 +177,8 @@ namespace MapCheck.Droid.Fragments
 
                         foreach (var item in dbIssues)
                         {
-                            var newItem = MarkerItems.FirstOrDefault(wv => wv.Id == item.Id);
-                            if (newItem == null)
+                            var existingItem = MarkerItems.FirstOrDefault(wv => wv.Id == item.Id);
+                            if (existingItem == null)
                             {
                                 try
                                 {
@@ -242,8 +242,8 @@ namespace MapCheck.Droid.Fragments
                     var farTop = (visibleRegion.FarLeft.Latitude + visibleRegion.FarRight.Latitude) / 2;
                     var farBotton = (visibleRegion.NearLeft.Latitude + visibleRegion.NearRight.Latitude) / 2;
 
-                    var farRight = (visibleRegion.FarLeft.Longitude + visibleRegion.NearLeft.Longitude) / 2;
-                    var farLeft = (visibleRegion.FarRight.Longitude + visibleRegion.NearRight.Longitude) / 2;
+                    var farLeft = (visibleRegion.FarLeft.Longitude + visibleRegion.NearLeft.Longitude) / 2;
+                    var farRight = (visibleRegion.FarRight.Longitude + visibleRegion.NearRight.Longitude) / 2;
 
                     var deltaLat = Math.Abs(farTop - farBotton);
                     var deltaLon = Math.Abs(farLeft - farRight);
@@ -261,8 +261,8 @@ namespace MapCheck.Droid.Fragments
 
                                 foreach (var item in issues.Items)
                                 {
-                                    var newItem = MarkerItems.FirstOrDefault(wz => wz.Id == item.Id);
-                                    if (newItem == null)
+                                    var existingItem = MarkerItems.FirstOrDefault(wz => wz.Id == item.Id);
+                                    if (existingItem == null)
                                     {
 
                                         MarkerItems.Add(item);
