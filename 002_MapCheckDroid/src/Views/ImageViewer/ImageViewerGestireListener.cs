@@ -56,13 +56,12 @@ namespace MapCheck.Droid.Views.ImageViewer {
             // translated.
             var curX = e.RawX;
             var curY = e.RawY;
-            // Offsets from the touch-down point; distanceX/Y below are offsets from the previous
+            // Offsets from the touch-down point; distanceY below is an offset from the previous
             // event.
             var scaleX = curX - downX;
             var scaleY = curY - downY;
             var absScaleX = System.Math.Abs(scaleX);
             var absScaleY = System.Math.Abs(scaleY);
-            var distanceX = curX - lastTouchX;
             var distanceY = curY - lastTouchY;
 
             if (curX == lastTouchX && curY == lastTouchY && lastAction == (int)e.Action) {
@@ -89,7 +88,6 @@ namespace MapCheck.Droid.Views.ImageViewer {
                         // Distance rule: more than 30% of the provider's height, e.g. 1000 gives
                         // 300 px.
                         var hasScrolledEnoughToFlickAway = HasFingerMovedEnoughToFlick(absScaleY);
-                        var isScrollingUp = scaleY > 0;
 
                         if (hasScrolledEnoughToFlickAway) {
                             AnimateDismissal(view);
@@ -182,7 +180,7 @@ namespace MapCheck.Droid.Views.ImageViewer {
 
         private void DispatchOnPhotoMoveCallback(View view) {
             // Signed fraction, e.g. TranslationY -250 with height 1000 gives -0.25.
-            var percent = (float)view.TranslationY / view.Height;
+            var percent = view.TranslationY / view.Height;
             flickCallbacks.OnMove(percent);
         }
 

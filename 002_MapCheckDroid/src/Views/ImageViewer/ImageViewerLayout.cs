@@ -43,7 +43,7 @@ namespace MapCheck.Droid.Views.ImageViewer
         {
             // If the listener consumes the event, the children never see it; otherwise normal
             // interception decides.
-            bool result = requireGestureListener().OnTouch((View)this, ev);
+            bool result = requireGestureListener().OnTouch(this, ev);
             if (result)
                 return result;
             return base.OnInterceptTouchEvent(ev);
@@ -51,7 +51,7 @@ namespace MapCheck.Droid.Views.ImageViewer
 
         public override bool OnTouchEvent(MotionEvent e)
         {
-            requireGestureListener().OnTouch((View)this, e);
+            requireGestureListener().OnTouch(this, e);
             // Always returns true so the layout keeps receiving the rest of the gesture (move, up)
             // after the down event.
             return true;
@@ -63,7 +63,6 @@ namespace MapCheck.Droid.Views.ImageViewer
         /// </summary>
         private ImageViewerGestireListener requireGestureListener()
         {
-            ImageViewerGestireListener gestureListener = GestureListener;
             return GestureListener;
         }
     }
