@@ -41,7 +41,7 @@ namespace MapCheck.Droid.Activitys
         /// </summary>
         private readonly List<String> eventTypes = new List<String>()
         {
-            NotVariables, greyContainerRemovalRu, blueContainerRemovalRu, bunkerRemovalRu, containerWashingRu, manipulatorСleaningRu
+            NotVariables, greyContainerRemovalRu, blueContainerRemovalRu, bunkerRemovalRu, containerWashingRu, manipulatorCleaningRu
         };
 
 
@@ -85,13 +85,13 @@ namespace MapCheck.Droid.Activitys
         private const string greyContainerRemovalRu = "Вывоз несортируемых отходов";
         private const string bunkerRemovalRu = "Вывоз бункера";
         private const string containerWashingRu = "Мойка контейнера";
-        private const string manipulatorСleaningRu = "Уборка манипулятором";
+        private const string manipulatorCleaningRu = "Уборка манипулятором";
 
         private const string blueContainerRemovalEn = "blue_container";
         private const string greyContainerRemovalEn = "grey_container";
         private const string bunkerRemovalEn = "bunker";
         private const string containerWashingEn = "container_washing";
-        private const string manipulatorСleaningEn = "manipulator_cleaning";
+        private const string manipulatorCleaningEn = "manipulator_cleaning";
         private const string SelecetValueErrorMessage = "Значение не может быть 'Не выбрано'";
         private const string NotVariables = "Не выбрано";
         protected override void OnCreate(Bundle savedInstanceState)
@@ -642,7 +642,7 @@ namespace MapCheck.Droid.Activitys
                 case greyContainerRemovalRu: return greyContainerRemovalEn;
                 case bunkerRemovalRu: return bunkerRemovalEn;
                 case containerWashingRu: return containerWashingEn;
-                case manipulatorСleaningRu: return manipulatorСleaningEn;
+                case manipulatorCleaningRu: return manipulatorCleaningEn;
                 // Any label not listed, including the "not selected" placeholder, falls back to
                 // the blue-container code.
                 default: return blueContainerRemovalEn;

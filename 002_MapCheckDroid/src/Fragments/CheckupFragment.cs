@@ -286,8 +286,8 @@ namespace MapCheck.Droid.Fragments
                 case containerWashingRu:
                     eventTypeEn = containerWashingEn;
                     break;
-                case manipulatorСleaningRu:
-                    eventTypeEn = manipulatorСleaningEn;
+                case manipulatorCleaningRu:
+                    eventTypeEn = manipulatorCleaningEn;
                     break;
             }
 
@@ -443,12 +443,12 @@ namespace MapCheck.Droid.Fragments
         private const string greyContainerRemovalRu = "Вывоз несортируемых отходов";
         private const string bunkerRemovalRu = "Вывоз бункера";
         private const string containerWashingRu = "Мойка контейнера";
-        private const string manipulatorСleaningRu = "Уборка манипулятором";
+        private const string manipulatorCleaningRu = "Уборка манипулятором";
         private const string blueContainerRemovalEn = "blue_container";
         private const string greyContainerRemovalEn = "grey_container";
         private const string bunkerRemovalEn = "bunker";
         private const string containerWashingEn = "container_washing";
-        private const string manipulatorСleaningEn = "manipulator_cleaning";
+        private const string manipulatorCleaningEn = "manipulator_cleaning";
 
         /// <summary>
         /// Only these two types are offered in the spinner, although GetEnTypeEvent can map five
