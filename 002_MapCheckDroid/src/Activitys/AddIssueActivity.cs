@@ -440,8 +440,8 @@ namespace MapCheck.Droid.Activitys
 
                 // ToString uses the current culture. The comma is swapped for a dot so that, for
                 // example, "54,7355" becomes "54.7355" under a comma-decimal locale.
-                SetDataCustomFields(ConteinerPosition.Latitude.ToString().Replace(",", "."), 33);
-                SetDataCustomFields(ConteinerPosition.Longitude.ToString().Replace(",", "."), 34);
+                SetDataCustomFields(ConteinerPosition.Latitude.ToString().Replace(",", "."), (int)Core.Framework.Enums.CustomFields.Lat);
+                SetDataCustomFields(ConteinerPosition.Longitude.ToString().Replace(",", "."), (int)Core.Framework.Enums.CustomFields.Lon);
                 SetDataCustomFields(GetFormatAccuracy(Accuracy), 61);
 
                 SetDataCustomFields(UserPosition.Latitude.ToString().Replace(",", "."), 7);
@@ -473,7 +473,7 @@ namespace MapCheck.Droid.Activitys
 
                 // The full request is stored first with SendType 0. Its local id links the visible
                 // Issue row and the upload job.
-                int addedId = await SplashScreen.Database.AddIssue.InsertAsync(new AddIssue_DB { Json = JsonConvert.SerializeObject(Issue), SendType = 0 });
+                int addedId = await SplashScreen.Database.AddIssue.InsertAsync(new AddIssue_DB { Json = JsonConvert.SerializeObject(Issue), SendType = (int)SendType.NotSend });
 
                 // This JSON is only for local display. It mirrors the fields and marks the status
                 // with the text "Проверен".
@@ -498,7 +498,7 @@ namespace MapCheck.Droid.Activitys
                     Json = visibleIssueJson,
                     AddedId = addedId,
                     StatusId = Issue.AddIssue.StatusId,
-                    VisibleType = 0
+                    VisibleType = (int)VisibleType.Visible
                 });
 
 
@@ -513,9 +513,8 @@ namespace MapCheck.Droid.Activitys
                 // exception the user stays on the form and is told.
                 OnBackPressed();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var message = ex.Message;
                 MainActivity.GetToast(this, "Не удалось сохранить изменения");
             }
             finally
@@ -674,8 +673,8 @@ namespace MapCheck.Droid.Activitys
                 Map.CameraChange += Map_CameraChange;
                 Map.CameraIdle += Map_CameraIdle;
                 CrossGeolocator.Current.PositionChanged += Current_PositionChanged;
-                // Updates come every 5 s or 10 m of movement, and also in the background. The
-                // return task is not awaited.
+                // Updates come every 5 s or 10 m of movement, with the heading included. The
+                // returned task is not awaited.
                 CrossGeolocator.Current.StartListeningAsync(TimeSpan.FromSeconds(5), 10, true, new ListenerSettings());
                 SetMyPositionOnMap();
             }

@@ -372,7 +372,7 @@ namespace MapCheck.Droid.Activitys
         {
             var isValideHard = IsValideSpinnerData(spHardCoating);
             var isValideFencing = IsValideSpinnerData(spFencing);
-            var isHardSchedule = IsValideSpinnerData(spSchedule);
+            var isValideSchedule = IsValideSpinnerData(spSchedule);
 
             if (!ValidateData.IsValideTxtOnInt(txtBunkerCount.Text))
             {
@@ -410,7 +410,7 @@ namespace MapCheck.Droid.Activitys
 
             // The non-short-circuit & is used, and all three spinners were checked above. Every
             // invalid spinner therefore shows its error, not just the first one.
-            if (!(isValideHard & isValideFencing & isHardSchedule))
+            if (!(isValideHard & isValideFencing & isValideSchedule))
             {
                 MainActivity.GetToast(this, "Выберите корректные значения");
                 return false;
@@ -443,12 +443,12 @@ namespace MapCheck.Droid.Activitys
                 Issue.IssueAttachments.Subject = adress;
                 // The status is found by its display name, so the names in the status list must be
                 // unique.
-                var statusId = userIssueStatuses.IssueUserStauses.FirstOrDefault(e => e.Name == spStatus.SelectedItem.ToString());
-                if (statusId != null)
+                var selectedStatus = userIssueStatuses.IssueUserStauses.FirstOrDefault(e => e.Name == spStatus.SelectedItem.ToString());
+                if (selectedStatus != null)
                 {
-                    Issue.IssueAttachments.StatusId = statusId.Id;
-                    Issue.IssueAttachments.Status.Id = (int)statusId.Id;
-                    Issue.IssueAttachments.Status.Name = statusId.Name;
+                    Issue.IssueAttachments.StatusId = selectedStatus.Id;
+                    Issue.IssueAttachments.Status.Id = selectedStatus.Id;
+                    Issue.IssueAttachments.Status.Name = selectedStatus.Name;
                 }
 
                 //update lat
@@ -458,12 +458,12 @@ namespace MapCheck.Droid.Activitys
                 var longtitude = Issue.IssueAttachments.CustomFields.FirstOrDefault(e => e.Id == 8);
                 if (longtitude != null)
                     longtitude.Value = txtLongtitude.Text.Replace(",", ".");
-                var conteinerType = Issue.IssueAttachments.CustomFields.FirstOrDefault(e => e.Id == 25);
-                if (conteinerType != null)
-                    conteinerType.Value = spHardCoating.SelectedItem.ToString();
-                var DoorClosingDevice = Issue.IssueAttachments.CustomFields.FirstOrDefault(e => e.Id == 30);
-                if (DoorClosingDevice != null)
-                    DoorClosingDevice.Value = spSchedule.SelectedItem.ToString();
+                var hardCoating = Issue.IssueAttachments.CustomFields.FirstOrDefault(e => e.Id == 25);
+                if (hardCoating != null)
+                    hardCoating.Value = spHardCoating.SelectedItem.ToString();
+                var schedule = Issue.IssueAttachments.CustomFields.FirstOrDefault(e => e.Id == 30);
+                if (schedule != null)
+                    schedule.Value = spSchedule.SelectedItem.ToString();
                 var hardFencing = Issue.IssueAttachments.CustomFields.FirstOrDefault(e => e.Id == 26);
                 if (hardFencing != null)
                     hardFencing.Value = spFencing.SelectedItem.ToString();
@@ -496,7 +496,7 @@ namespace MapCheck.Droid.Activitys
                     isssueAdd.AddIssue.Uploads.AddRange(uploadsPhotos);
 
                     AddIssue.Json = JsonConvert.SerializeObject(isssueAdd);
-                    AddIssue.SendType = 0;
+                    AddIssue.SendType = (int)SendType.NotSend;
                     await SplashScreen.Database.AddIssue.UpdateAsync(AddIssue);
 
                     var intent = new Intent(this, typeof(OneIssueSendService));
@@ -519,7 +519,7 @@ namespace MapCheck.Droid.Activitys
                         StatusId = Issue.IssueAttachments.StatusId,
                         AddedId = 0,
                         IsUpdate = true,
-                        VisibleType = 0,
+                        VisibleType = (int)VisibleType.Visible,
                     });
                     await SplashScreen.Database.UpdatedIssues.InsertOrReplaceAsync(new UpdateIssue()
                     {
@@ -743,7 +743,7 @@ namespace MapCheck.Droid.Activitys
                                 var resultUpload = await SplashScreen.ApiClient.Upload.UploadFileAsync(file);
                                 // Only 200 or 201 counts as a successful upload. Anything else
                                 // adds no photo and shows the no-connection toast.
-                                if ((int)resultUpload.StatusCod == 200 || (int)resultUpload.StatusCod == 201)
+                                if (resultUpload.StatusCod == System.Net.HttpStatusCode.OK || resultUpload.StatusCod == System.Net.HttpStatusCode.Created)
                                 {
                                     Issue.IssueAttachments.Attachments.Add(new AttachmentModel()
                                     {
@@ -881,7 +881,7 @@ namespace MapCheck.Droid.Activitys
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
             int id = item.ItemId;
-            if (id == 16908332)
+            if (id == Android.Resource.Id.Home)
             { this.OnBackPressed(); return true; }
             return base.OnOptionsItemSelected(item);
         }

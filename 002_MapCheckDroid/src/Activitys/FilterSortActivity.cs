@@ -129,8 +129,6 @@ namespace MapCheck.Droid.Activitys
                 try
                 {
 
-                    var list = new List<ProjectModel>();
-
                     if (SplashScreen.IsInternet)
                     {
                         this.projectModels = await GetAllProjectsAsync();
@@ -308,7 +306,7 @@ namespace MapCheck.Droid.Activitys
 
             // This is the platform id of the toolbar's home (close) button, android.R.id.home, so
             // it behaves like Back.
-            if (id == 16908332)
+            if (id == Android.Resource.Id.Home)
             {
                 OnBackPressed();
                 return true;

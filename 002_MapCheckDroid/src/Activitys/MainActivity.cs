@@ -180,7 +180,7 @@ namespace MapCheck.Droid.Activitys
                     // meaning "False".
                     if (SplashScreen.SettingLoadUpdate.Value == false.ToString())
                     {
-                        AlarmManagerHelper.SetAlarmNotification<DataReceiver>(this, 100, SystemClock.ElapsedRealtime(), "UpdateDataServices");
+                        AlarmManagerHelper.SetAlarmNotification<DataReceiver>(this, BootReceiver.UPDATE_DATA_ID, SystemClock.ElapsedRealtime(), "UpdateDataServices");
                     }
                 }
                 if (SplashScreen.SettingDateUpdate != null)
@@ -192,7 +192,7 @@ namespace MapCheck.Droid.Activitys
                         // once per new day, not every 24 hours.
                         if (DateTime.Now.Year != dateUpdate.Year || DateTime.Now.Month != dateUpdate.Month || DateTime.Now.Day != dateUpdate.Day)
                         {
-                            AlarmManagerHelper.SetAlarmNotification<DataReceiver>(this, 100, SystemClock.ElapsedRealtime(), "UpdateDataServices");
+                            AlarmManagerHelper.SetAlarmNotification<DataReceiver>(this, BootReceiver.UPDATE_DATA_ID, SystemClock.ElapsedRealtime(), "UpdateDataServices");
                         }
                     }
                 }
@@ -203,7 +203,7 @@ namespace MapCheck.Droid.Activitys
                     if (SplashScreen.SettingLoadSend.Value == false.ToString() && SplashScreen.SettingFirstStart == null)
                     {
                         long delay = GetTicks(DateTime.Now.AddMinutes(5));                        
-                        AlarmManagerHelper.SetAlarmNotification<DataReceiver>(this, 101, delay, "SendServices");                        
+                        AlarmManagerHelper.SetAlarmNotification<DataReceiver>(this, BootReceiver.UPDATE_SEND_DATA_ID, delay, "SendServices");                        
 
                         // Not awaited. SettingFirstStart in memory stays null during this run, so
                         // the block below does not fire now.
@@ -220,12 +220,12 @@ namespace MapCheck.Droid.Activitys
                     // set is left alone. Outside the window, sending is scheduled at once.
                     if (!(now >= firstStart && now < afterFirstStart))
                     {
-                        AlarmManagerHelper.SetAlarmNotification<DataReceiver>(this, 101, SystemClock.ElapsedRealtime(), "SendServices");
+                        AlarmManagerHelper.SetAlarmNotification<DataReceiver>(this, BootReceiver.UPDATE_SEND_DATA_ID, SystemClock.ElapsedRealtime(), "SendServices");
                     }
                 }
                 if (SplashScreen.SettingDateSend != null)
                 {
-                    AlarmManagerHelper.SetAlarmNotification<DataReceiver>(this, 101, SystemClock.ElapsedRealtime(), "SendServices");
+                    AlarmManagerHelper.SetAlarmNotification<DataReceiver>(this, BootReceiver.UPDATE_SEND_DATA_ID, SystemClock.ElapsedRealtime(), "SendServices");
                 }
             });
         }
@@ -421,7 +421,7 @@ namespace MapCheck.Droid.Activitys
 
                 var point = searchView.GetRevealAnimationCenter();
                 // This changes a local point only; nothing reads it afterwards.
-                point.X -= DimensUtils.ConvertDpToPx(SplashScreen.User.RoleId == 4 ? 90 : 5, this);                
+                point.X -= DimensUtils.ConvertDpToPx(SplashScreen.User.RoleId == (int)RoleType.Inspector ? 90 : 5, this);                
             }
             catch (Exception ex)
             {

@@ -8,6 +8,7 @@ using MapCheck.Core.Framework.Api;
 using MapCheck.Core.Framework.Api.Models;
 using MapCheck.Core.Framework.Database.DAL;
 using MapCheck.Core.Framework.DomainModel;
+using MapCheck.Droid.Framework.Helpers;
 using Plugin.Connectivity;
 
 namespace MapCheck.Droid.Activitys
@@ -24,7 +25,7 @@ namespace MapCheck.Droid.Activitys
         /// <summary>
         /// Only role ids 4 and 7 count as inspector; with no loaded user this is false.
         /// </summary>
-        public static bool IsInspector { get { return User != null && (User.RoleId == 4 || User.RoleId == 7); } }
+        public static bool IsInspector { get { return User != null && (User.RoleId == (int)RoleType.Inspector || User.RoleId == (int)RoleType.Implementer); } }
 
         private static Database database;
         public static Database Database
