@@ -431,10 +431,11 @@ namespace MapCheck.Droid.Activitys
                 Issue.IssueAttachments.UpdateOn = dateStr;
                 Issue.IssueAttachments.DueDate = dateStr;
                 //update images
-                if (uploadsPhotos.Count > 0)
+                if (uploadsPhotos.Count > 0 || IsUpdateIssueOffline)
                 {
                     // New photos join those still queued from an earlier edit, which keep their
-                    // tokens, so none of them is lost.
+                    // tokens, so none of them is lost. Photos of an earlier edit that was already
+                    // sent are no longer queued and are not sent again.
                     var queued = await SplashScreen.Database.UpdatedIssues.GetByIdAsync(Issue.IssueAttachments.Id);
                     var pending = queued == null ? null : JsonConvert.DeserializeObject<IssueAttachmentsModel>(queued.Json).IssueAttachments.Uploads;
                     Issue.IssueAttachments.Uploads = pending == null ? uploadsPhotos : pending.Concat(uploadsPhotos).ToList();

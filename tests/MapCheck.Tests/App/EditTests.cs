@@ -70,6 +70,33 @@ namespace MapCheck.Tests.App
         }
 
         [Fact]
+        public void SecondEditWithoutAPhotoAfterTheSentPhotoEditIsSent()
+        {
+            using (var app = new AppSession(location: "54.7405,55.9543,5"))
+            {
+                app.SignIn(ServerFixture.InspectorLogin, ServerFixture.InspectorPassword);
+                SyncTests.Downloaded(app);
+                Environment.SetEnvironmentVariable("DEVICE_CAMERA", app.Picture());
+                app.Run("click txtViewIssueId");
+                app.WaitFor("idIssue_Txt TextView \"№: 130\"");
+                app.Run("click Upload_Photo");
+                app.Run("click UpdateIssue_Button");
+                app.WaitForLog("| Обновлено");
+                app.WaitFor("activity MainActivity");
+                app.Run("click txtViewIssueId");
+                app.WaitFor("GreyConteiner_Text_Edit EditText \"3\"");
+                app.Run("type GreyConteiner_Text_Edit 4");
+                app.Run("click UpdateIssue_Button");
+                SyncTests.Until(() => app.Log.Split("NOTIFY: ПК - ").Length == 3, "sending the second edit");
+
+                Assert.DoesNotContain("Возникла ошибка", app.Log);
+                var api = new ApiClient();
+                api.SetUser(ServerFixture.InspectorLogin, ServerFixture.InspectorPassword);
+                Assert.Equal("4", Convert.ToString(api.Issue.GetIssueById(130).IssueAttachments.CustomFields.First(f => f.Id == 41).Value));
+            }
+        }
+
+        [Fact]
         public void EditorWithNeitherNetworkNorStoredCopyCloses()
         {
             using (var app = new AppSession(offline: true, before: Given.User(ServerFixture.InspectorLogin, ServerFixture.InspectorPassword, 4, false)))
