@@ -77,6 +77,7 @@ namespace MapCheck.Tests.App
                 app.SignIn(ServerFixture.InspectorLogin, ServerFixture.InspectorPassword);
                 SyncTests.Downloaded(app);
                 Environment.SetEnvironmentVariable("DEVICE_CAMERA", app.Picture());
+                app.WaitFor("txtViewIssueId TextView \"№: 130\"");
                 app.Run("click txtViewIssueId");
                 app.WaitFor("idIssue_Txt TextView \"№: 130\"");
                 app.Run("click Upload_Photo");
